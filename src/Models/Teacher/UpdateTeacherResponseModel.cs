@@ -1,0 +1,7 @@
+namespace RallaTec.Models.Teacher
+{
+    public class UpdateTeacherResponseModel
+    {
+        public string message { get; set; }
+    }
+}
