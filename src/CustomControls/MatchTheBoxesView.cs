@@ -63,7 +63,7 @@ namespace RallaTec.CustomControls
             {
                 Children = { _grid }
             };
-            AbsoluteLayout.SetLayoutBounds(_grid, new Rectangle(0, 0, 1, 1));
+            AbsoluteLayout.SetLayoutBounds(_grid, new Xamarin.Forms.Rectangle(0, 0, 1, 1));
             AbsoluteLayout.SetLayoutFlags(_grid, AbsoluteLayoutFlags.All);
             Content = (_absLayout);
             this.Interactive = true;

@@ -3,7 +3,6 @@ using RallaTec.Common;
 using RallaTec.Models;
 using RallaTec.Models.Assessment;
 using RallaTec.Models.AssessmentQuestion;
-using RallaTec.Models.ChangePassword;
 using RallaTec.Views.AssessmentQuestion;
 using Microsoft.AppCenter.Crashes;
 using Plugin.Connectivity;

@@ -8,6 +8,7 @@ using Newtonsoft.Json;
 using System.Collections.ObjectModel;
 using MatchBox = RallaTec.Models.AssessmentQuestion.MatchBox;
 using RallaTec.Services;
+using RallaTec.Common;
 using System.IO;
 using Plugin.Media;
 using Plugin.Media.Abstractions;

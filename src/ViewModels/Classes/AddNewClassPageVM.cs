@@ -3,7 +3,6 @@ using RallaTec.Helpers;
 using RallaTec.Models.Accounts;
 using RallaTec.Models.Class;
 using RallaTec.Models.Teacher;
-using RallaTec.Resx;
 using Microsoft.AppCenter.Crashes;
 using Plugin.Connectivity;
 using System;

@@ -4,7 +4,6 @@ using RallaTec.Helpers;
 using RallaTec.Models;
 using RallaTec.Models.Class;
 using RallaTec.Services;
-using RallaTec.Views.BusinessProfile;
 using RallaTec.Views.Classes;
 using RallaTec.Views.Login;
 using Microsoft.AppCenter.Analytics;

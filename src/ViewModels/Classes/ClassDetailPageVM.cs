@@ -7,7 +7,6 @@ using RallaTec.Models.Student;
 using RallaTec.Services;
 using RallaTec.Views.Assesments;
 using RallaTec.Views.Classes;
-using RallaTec.Views.PopPage;
 using RallaTec.Views.Students;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;

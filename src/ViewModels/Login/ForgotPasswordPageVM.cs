@@ -1,7 +1,6 @@
 using Acr.UserDialogs;
 using RallaTec.Helpers;
 using RallaTec.Models.Accounts;
-using RallaTec.Resx;
 using RallaTec.Views.Login;
 using Microsoft.AppCenter.Crashes;
 using Plugin.Connectivity;

@@ -3,7 +3,6 @@ using RallaTec.Helpers;
 using RallaTec.Interfaces;
 using RallaTec.Models.Accounts;
 using RallaTec.Models.Assessment;
-using RallaTec.Resx;
 using RallaTec.Views.Login;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;

@@ -9,7 +9,6 @@ using RallaTec.Models;
 using RallaTec.Interfaces;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
-using RallaTec.Resx;
 using RallaTec.Models.Assessment;
 using RallaTec.Views.Login;
 using Plugin.Connectivity;

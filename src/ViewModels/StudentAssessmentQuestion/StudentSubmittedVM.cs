@@ -54,6 +54,8 @@ namespace RallaTec.ViewModels.StudentAssessmentQuestion
                 StudentAssessment.assessmentStatus = Common.StudentAssessmentStatus.Submitted;
 
                 await this._businessCode.SubmitAssessment(StudentAssessment);
+                Helpers.LocalStorage.GeneralIsExamStarted = string.Empty;
+                Helpers.LocalStorage.GeneralExamEndTime = string.Empty;
             }
             catch(Exception ex)
             {

@@ -7,8 +7,6 @@ using Microsoft.AppCenter.Crashes;
 using Newtonsoft.Json;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
-using Syncfusion.Pdf;
-using Syncfusion.Pdf.Graphics;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -16,7 +14,6 @@ using System.IO;
 using System.Linq;
 using Xamarin.Forms;
 using Acr.UserDialogs;
-using Syncfusion.Drawing;
 
 namespace RallaTec.ViewModels.StudentAssessmentQuestion
 {

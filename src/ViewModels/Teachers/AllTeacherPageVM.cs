@@ -3,7 +3,6 @@ using RallaTec.BusinessCode;
 using RallaTec.Models;
 using RallaTec.Models.Teacher;
 using RallaTec.Services;
-using RallaTec.Views.Student;
 using RallaTec.Views.Teachers;
 using Microsoft.AppCenter.Crashes;
 using Plugin.Connectivity;

@@ -1,6 +1,7 @@
 using System;
 using RallaTec.ViewModels.Assesments;
 using RallaTec.Models.Assessment;
+using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using RallaTec.Views.AssessmentQuestion;
 
@@ -51,5 +52,17 @@ namespace RallaTec.Views.Assesments
             }
         }
         #endregion
+
+        /// <summary>
+        /// Builds the page from its markup at runtime, then binds the named grids; call before
+        /// anything reads MyContent or framegrd.
+        /// </summary>
+        private void __InitComponentRuntime()
+        {
+            Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(AssessmentDetailPage));
+            // Must follow LoadFromXaml, since names resolve only after the markup is loaded.
+            MyContent = this.FindByName<Grid>("MyContent");
+            framegrd = this.FindByName<Grid>("framegrd");
+        }
     }
 }

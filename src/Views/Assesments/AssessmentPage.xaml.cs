@@ -1,4 +1,3 @@
-using RallaTec.Enums;
 using RallaTec.Helpers;
 using RallaTec.Interfaces;
 using RallaTec.ViewModels.Assesments;

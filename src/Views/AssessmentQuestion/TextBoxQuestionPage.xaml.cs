@@ -9,7 +9,6 @@ using System.Text;
 using Microsoft.AppCenter.Crashes;
 using Syncfusion.SfImageEditor.XForms;
 using Xamarin.Forms.Xaml;
-using static RallaTec.helpers.Enums;
 
 namespace RallaTec.Views.AssessmentQuestion
 {

@@ -1,5 +1,4 @@
 using RallaTec.Models.AssessmentQuestion;
-using RallaTec.Models.ExamModule;
 using RallaTec.Models.StudentAssessment;
 using RallaTec.ViewModels;
 using RallaTec.ViewModels.StudentAssessmentQuestion;

@@ -1,5 +1,6 @@
 using System;
 using RallaTec.ViewModels.Students;
+using RallaTec.CustomControls;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -9,6 +10,11 @@ namespace RallaTec.Views.Students
     public partial class AddNewStudentPage : ContentPageBase
     {
         AddNewStudentPageVM AddNewStudentVM;
+        private Grid MyContent;
+        private Label LblStartDate;
+        private Label LblEndDate;
+        private DatePicker DtPckDOB;
+        private DatePicker DtPckjoin;
         public AddNewStudentPage(Models.Student.GetStudentByClassId studentDetail, Models.Class.ClassModel classDetail)
         {
             InitializeComponent();
@@ -58,6 +64,268 @@ namespace RallaTec.Views.Students
         {            
             AddNewStudentVM.DOB = DtPckDOB.Date.ToShortDateString();
             LblStartDate.TextColor = Common.Colors.AppBlackColor;
+        }
+
+        /// <summary>
+        /// Builds the whole form in code. The form grid holds seven pairs of rows: a 50-high field
+        /// row, then a 1-high separator row. Field k sits at row 2k and its separator at 2k+1, so
+        /// "Date joined" is field 5, at row 10.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            NavigationPage.SetHasNavigationBar(this, false);
+
+            var root = new Grid { ColumnSpacing = 0, RowSpacing = 0 };
+            root.Children.Add(new Image { Aspect = Aspect.Fill, Source = "innerpagebg.png" });
+
+            var backdrop = new Grid
+            {
+                ColumnSpacing = 0,
+                RowSpacing = 0,
+                RowDefinitions =
+                {
+                    new RowDefinition { Height = 50 },
+                    new RowDefinition { Height = GridLength.Star }
+                }
+            };
+            backdrop.Children.Add(new BoxView { BackgroundColor = FromResources<Color>("AppDarkBlueColor") });
+            root.Children.Add(backdrop);
+
+            var content = new Grid
+            {
+                ColumnSpacing = 0,
+                RowSpacing = 0,
+                RowDefinitions =
+                {
+                    new RowDefinition { Height = 50 },
+                    new RowDefinition { Height = GridLength.Star }
+                }
+            };
+
+            var header = new Grid
+            {
+                ColumnSpacing = 0,
+                RowSpacing = 0,
+                BackgroundColor = FromResources<Color>("AppDarkBlueColor"),
+                ColumnDefinitions =
+                {
+                    new ColumnDefinition { Width = 50 },
+                    new ColumnDefinition { Width = GridLength.Star },
+                    new ColumnDefinition { Width = 50 }
+                }
+            };
+            Grid.SetRow(header, 0);
+
+            var title = new Label
+            {
+                HorizontalTextAlignment = TextAlignment.Center,
+                VerticalTextAlignment = TextAlignment.Center,
+                Text = "New Student",
+                FontSize = 30,
+                TextColor = FromResources<Color>("AppWhiteColor")
+            };
+            Grid.SetColumnSpan(title, 3);
+            header.Children.Add(title);
+
+            var backTap = new TapGestureRecognizer();
+            backTap.SetBinding(TapGestureRecognizer.CommandProperty, "BackCommand");
+            var back = new Image
+            {
+                Margin = new Thickness(10),
+                Source = new FontImageSource
+                {
+                    Glyph = "\uF104",
+                    Color = Color.White,
+                    FontFamily = "FontAwesomeSolid"
+                }
+            };
+            back.GestureRecognizers.Add(backTap);
+            header.Children.Add(back);
+
+            var submitTap = new TapGestureRecognizer();
+            submitTap.SetBinding(TapGestureRecognizer.CommandProperty, "AddCommand");
+            var submit = new Image { Margin = new Thickness(10), Source = "submiticon.png" };
+            Grid.SetColumn(submit, 2);
+            submit.GestureRecognizers.Add(submitTap);
+            header.Children.Add(submit);
+
+            content.Children.Add(header);
+
+            var body = new Grid
+            {
+                Padding = new Thickness(20),
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.FillAndExpand,
+                RowDefinitions = { new RowDefinition { Height = GridLength.Auto } }
+            };
+            Grid.SetRow(body, 1);
+
+            var frame = new Frame
+            {
+                Padding = new Thickness(15),
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                Style = FromResources<Style>("WhitePrimaryFrame"),
+                VerticalOptions = LayoutOptions.FillAndExpand
+            };
+            Grid.SetRow(frame, 0);
+
+            var form = new Grid
+            {
+                ColumnSpacing = 10,
+                RowSpacing = 0,
+                ColumnDefinitions =
+                {
+                    new ColumnDefinition { Width = 80 },
+                    new ColumnDefinition { Width = GridLength.Star },
+                    new ColumnDefinition { Width = 20 }
+                }
+            };
+            for (int i = 0; i < 7; i++)
+            {
+                form.RowDefinitions.Add(new RowDefinition { Height = 50 });
+                form.RowDefinitions.Add(new RowDefinition { Height = 1 });
+            }
+
+            form.Children.Add(CreateCaption("Name", 0));
+            form.Children.Add(CreateEntry("Student Name", "StudentName", 0, 1));
+            form.Children.Add(CreateSeparator(1));
+
+            form.Children.Add(CreateCaption("Date Of Birth", 2));
+            LblStartDate = CreateDateLabel("DOB", 2, new Thickness(0, 15, 0, 15), DOB_Tapped);
+            form.Children.Add(LblStartDate);
+            form.Children.Add(CreateDateIcon("formdateofbirthicon.png", 2, DOB_Tapped));
+            DtPckDOB = new DatePicker { IsVisible = false };
+            DtPckDOB.DateSelected += DtPckDOB_DateSelected;
+            DtPckDOB.Unfocused += DtPckDOB_Unfocused;
+            form.Children.Add(DtPckDOB);
+            form.Children.Add(CreateSeparator(3));
+
+            form.Children.Add(CreateCaption("Email", 4));
+            var email = CreateEntry("Email", "Email", 4, 2);
+            email.Keyboard = Keyboard.Email;
+            form.Children.Add(email);
+            form.Children.Add(CreateSeparator(5));
+
+            form.Children.Add(CreateCaption("Address", 6));
+            form.Children.Add(CreateEntry("Address", "Address", 6, 2));
+            form.Children.Add(CreateSeparator(7));
+
+            form.Children.Add(CreateCaption("Class", 8));
+            form.Children.Add(CreateEntry("Class Name", "ClassName", 8, 2));
+            form.Children.Add(CreateSeparator(9));
+
+            form.Children.Add(CreateCaption("Date joined", 10));
+            LblEndDate = CreateDateLabel("JoinDate", 10, new Thickness(0), EndDate_Tapped);
+            form.Children.Add(LblEndDate);
+            form.Children.Add(CreateDateIcon("formdatejoinedicon.png", 10, EndDate_Tapped));
+            DtPckjoin = new DatePicker { IsVisible = false };
+            DtPckjoin.DateSelected += DtPckJoin_DateSelected;
+            form.Children.Add(DtPckjoin);
+            form.Children.Add(CreateSeparator(11));
+
+            form.Children.Add(CreateCaption("Note", 12));
+            form.Children.Add(CreateEntry("Note                                                           ", "Note", 12, 2));
+            form.Children.Add(CreateSeparator(13));
+
+            frame.Content = form;
+            body.Children.Add(frame);
+            content.Children.Add(body);
+            root.Children.Add(content);
+
+            MyContent = content;
+            Content = root;
+        }
+
+        private static T FromResources<T>(string key)
+        {
+            // Throws if the key is missing or its value is not of type T, so every key used here
+            // must exist in the application resources.
+            return (T)Application.Current.Resources[key];
+        }
+
+        private static Label CreateCaption(string text, int row)
+        {
+            var caption = new Label
+            {
+                Margin = new Thickness(0),
+                FontAttributes = FontAttributes.Bold,
+                FontSize = 14,
+                HorizontalOptions = LayoutOptions.StartAndExpand,
+                Text = text,
+                TextColor = FromResources<Color>("AppDarkBlueColor"),
+                VerticalOptions = LayoutOptions.Center
+            };
+            Grid.SetRow(caption, row);
+            return caption;
+        }
+
+        /// <summary>
+        /// A span of 1 leaves column 2 free for a date icon. A span of 2 runs the entry into that
+        /// column.
+        /// </summary>
+        private static CustomEntry CreateEntry(string placeholder, string path, int row, int columnSpan)
+        {
+            var entry = new CustomEntry
+            {
+                FontSize = 16,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                Placeholder = placeholder,
+                PlaceholderColor = FromResources<Color>("AppNormalGrayColor"),
+                TextColor = FromResources<Color>("AppBlackColor"),
+                VerticalOptions = LayoutOptions.CenterAndExpand
+            };
+            // The path is resolved against the page's binding context.
+            entry.SetBinding(Entry.TextProperty, path);
+            Grid.SetRow(entry, row);
+            Grid.SetColumn(entry, 1);
+            Grid.SetColumnSpan(entry, columnSpan);
+            return entry;
+        }
+
+        /// <summary>
+        /// Spans columns 1 and 2, so the caption column stays unlined.
+        /// </summary>
+        private static BoxView CreateSeparator(int row)
+        {
+            var separator = new BoxView { BackgroundColor = FromResources<Color>("AppDarkGrayColor") };
+            Grid.SetRow(separator, row);
+            Grid.SetColumn(separator, 1);
+            Grid.SetColumnSpan(separator, 2);
+            return separator;
+        }
+
+        /// <summary>
+        /// The label and its icon get the same handler, so tapping either one opens the hidden
+        /// picker.
+        /// </summary>
+        private static Label CreateDateLabel(string path, int row, Thickness margin, EventHandler tapped)
+        {
+            var label = new Label
+            {
+                Margin = margin,
+                FontSize = 16,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                TextColor = FromResources<Color>("AppNormalGrayColor"),
+                VerticalOptions = LayoutOptions.CenterAndExpand
+            };
+            label.SetBinding(Label.TextProperty, path);
+            Grid.SetRow(label, row);
+            Grid.SetColumn(label, 1);
+            var tap = new TapGestureRecognizer();
+            tap.Tapped += tapped;
+            label.GestureRecognizers.Add(tap);
+            return label;
+        }
+
+        private static Image CreateDateIcon(string source, int row, EventHandler tapped)
+        {
+            var icon = new Image { Aspect = Aspect.AspectFit, Source = source };
+            Grid.SetRow(icon, row);
+            Grid.SetColumn(icon, 2);
+            var tap = new TapGestureRecognizer();
+            tap.Tapped += tapped;
+            icon.GestureRecognizers.Add(tap);
+            return icon;
         }
     }
 }

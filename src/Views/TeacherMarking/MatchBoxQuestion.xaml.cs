@@ -1,6 +1,5 @@
 using RallaTec.Models.StudentAssessment;
 using RallaTec.ViewModels.TeacherMarking;
-using Syncfusion.SfPopupLayout.XForms;
 using System.Collections.Generic;
 using Xamarin.Forms;
 

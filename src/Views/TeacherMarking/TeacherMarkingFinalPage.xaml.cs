@@ -1,5 +1,4 @@
 using RallaTec.Models.StudentAssessment;
-using RallaTec.ViewModels.MarkSchemeGrading;
 using RallaTec.ViewModels.TeacherMarking;
 using System;
 using System.Collections.Generic;

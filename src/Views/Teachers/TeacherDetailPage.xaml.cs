@@ -1,6 +1,5 @@
 using RallaTec.Models.Teacher;
 using RallaTec.ViewModels.Teachers;
-using RallaTec.Views.Base;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,0 +1,200 @@
+using Acr.UserDialogs;
+using RallaTec.Common;
+using RallaTec.Helpers;
+using RallaTec.Models.StudentAssessment;
+using Microsoft.AppCenter.Crashes;
+using Plugin.Connectivity;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+
+namespace RallaTec.ViewModels.Students
+{
+    /// <summary>
+    /// View model for a student's PDF assessment: loads the file for the viewer and sends the
+    /// saved file back as submitted.
+    /// </summary>
+    public class StudentAssessmentPageVM : BaseViewModel
+    {
+        #region - Variables -
+        private string _TitleClass;
+        private Stream _PdfDocumentStream;
+        private string _File;
+        #endregion
+
+        #region - Property -
+        public StudentAssessment AssessmentDetail { get; private set; }
+
+        public string TitleClass
+        {
+            get { return _TitleClass; }
+            set
+            {
+                if (_TitleClass != value)
+                {
+                    _TitleClass = value;
+                    OnPropertyChanged("TitleClass");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The document the viewer shows; replaced on every load.
+        /// </summary>
+        public Stream PdfDocumentStream
+        {
+            get { return _PdfDocumentStream; }
+            set
+            {
+                if (_PdfDocumentStream != value)
+                {
+                    _PdfDocumentStream = value;
+                    OnPropertyChanged("PdfDocumentStream");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The saved document in base64, set by the page when the viewer saves; empty until then.
+        /// </summary>
+        public string File
+        {
+            get { return _File; }
+            set
+            {
+                if (_File != value)
+                {
+                    _File = value;
+                    OnPropertyChanged("File");
+                }
+            }
+        }
+        #endregion
+
+        #region - Constructor -
+        public StudentAssessmentPageVM(INavigation nav, StudentAssessment assessmentDetail) : base(nav)
+        {
+            AssessmentDetail = assessmentDetail;
+            TitleClass = assessmentDetail.assessmentName;
+        }
+        #endregion
+
+        #region - Methods -
+
+        /// <summary>
+        /// Leaving the page ends the assessment time, so time away is no longer counted.
+        /// </summary>
+        protected override void BackAction()
+        {
+            LocalStorage.GeneralIsAssesmentStarted = string.Empty;
+            base.BackAction();
+        }
+
+        /// <summary>
+        /// Fetches the file of this student assessment: the student's own once submitted, else the
+        /// assessment's. PdfDocumentStream is left as it was when offline or on failure.
+        /// </summary>
+        public async Task GetAssessmentDetail()
+        {
+            try
+            {
+                UserDialogs.Instance.ShowLoading("Loading...", MaskType.Black);
+                if (CrossConnectivity.Current.IsConnected)
+                {
+                    if (_businessCode != null)
+                    {
+                        var bytes = await _businessCode.GetStudentAssessmentFile(AssessmentDetail.id);
+                        PdfDocumentStream = new MemoryStream(bytes);
+                    }
+                }
+                else
+                {
+                    UserDialogs.Instance.Loading().Hide();
+                    await UserDialogs.Instance.AlertAsync("No Network Connection found, Please try again!", "Alert", "Okay");
+                }
+            }
+            catch (Exception ex)
+            {
+                Crashes.TrackError(ex, new Dictionary<string, string> { { "Where", "perform getStudentAssessmentFile" } });
+                UserDialogs.Instance.Loading().Hide();
+                await UserDialogs.Instance.AlertAsync("Unable to load assessment", "Alert", "DISMISS");
+            }
+            finally
+            {
+                UserDialog.HideLoading();
+            }
+        }
+
+        /// <summary>
+        /// Sends the saved file with status Submitted and the minutes spent away from the app, then
+        /// clears the assessment time and returns to the list.
+        /// </summary>
+        public async Task UpdateStudentAssessmentDetails()
+        {
+            try
+            {
+                UserDialogs.Instance.ShowLoading("Submitting...", MaskType.Black);
+                if (CrossConnectivity.Current.IsConnected)
+                {
+                    if (_businessCode != null)
+                    {
+                        // The time away is kept in minutes as text; an unset value counts as none.
+                        var timeAway = string.IsNullOrEmpty(LocalStorage.GeneralCurrentTimeAway) ? 0 : Convert.ToInt32(Convert.ToDouble(LocalStorage.GeneralCurrentTimeAway));
+
+                        var request = new UpdateStudentAssessmentRequestModel
+                        {
+                            id = AssessmentDetail.id,
+                            studentName = AssessmentDetail.studentName,
+                            studentId = AssessmentDetail.studentId,
+                            obtainedMarks = AssessmentDetail.obtainedMarks,
+                            isScrorePending = true,
+                            className = AssessmentDetail.className,
+                            classId = AssessmentDetail.classId,
+                            assessmentFile = File,
+                            assessmentFileName = AssessmentDetail.assessmentFileName,
+                            startDate = AssessmentDetail.startDate,
+                            endDate = AssessmentDetail.endDate,
+                            assesmentId = AssessmentDetail.assesmentId,
+                            assessmentName = AssessmentDetail.assessmentName,
+                            createdBy = AssessmentDetail.createdBy,
+                            createdDate = AssessmentDetail.createdDate,
+                            updatedBy = LocalStorage.GeneralUserId,
+                            updatedDate = DateTime.Now,
+                            assessmentStatus = (int)StudentAssessmentStatus.Submitted,
+                            userId = AssessmentDetail.userId,
+                            timeAway = timeAway,
+                            totalMarks = AssessmentDetail.totalMarks,
+                        };
+                        await _businessCode.UpdateStudentAssessmentApi(request);
+
+                        AssessmentDetail.assessmentStatus = StudentAssessmentStatus.Submitted;
+                        LocalStorage.GeneralIsAssesmentStarted = string.Empty;
+                        LocalStorage.GeneralCurrentTimeAway = "0";
+                        LocalStorage.GeneralTotalTimeAway = string.Empty;
+
+                        UserDialog.HideLoading();
+                        await Navigation.PopAsync();
+                    }
+                }
+                else
+                {
+                    UserDialogs.Instance.Loading().Hide();
+                    await UserDialogs.Instance.AlertAsync("No Network Connection found, Please try again!", "Alert", "Okay");
+                }
+            }
+            catch (Exception ex)
+            {
+                Crashes.TrackError(ex, new Dictionary<string, string> { { "Where", "perform updateStudentAssessment" } });
+                UserDialogs.Instance.Loading().Hide();
+                await UserDialogs.Instance.AlertAsync("Unable to submit assessment", "Alert", "DISMISS");
+            }
+            finally
+            {
+                UserDialog.HideLoading();
+            }
+        }
+        #endregion
+    }
+}

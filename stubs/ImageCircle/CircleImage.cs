@@ -1,0 +1,27 @@
+// Stand-in for ImageCircle.Forms.Plugin's CircleImage (not served here): an Image that a phone
+// renderer would clip to a circle; here it only carries the border settings the app sets.
+using Xamarin.Forms;
+
+namespace ImageCircle.Forms.Plugin.Abstractions
+{
+    public class CircleImage : Image
+    {
+        public static readonly BindableProperty BorderThicknessProperty =
+            BindableProperty.Create(nameof(BorderThickness), typeof(float), typeof(CircleImage), 0f);
+
+        public static readonly BindableProperty BorderColorProperty =
+            BindableProperty.Create(nameof(BorderColor), typeof(Color), typeof(CircleImage), Color.White);
+
+        public float BorderThickness
+        {
+            get => (float)GetValue(BorderThicknessProperty);
+            set => SetValue(BorderThicknessProperty, value);
+        }
+
+        public Color BorderColor
+        {
+            get => (Color)GetValue(BorderColorProperty);
+            set => SetValue(BorderColorProperty, value);
+        }
+    }
+}

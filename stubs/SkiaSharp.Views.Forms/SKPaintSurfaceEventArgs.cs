@@ -1,0 +1,19 @@
+// Stand-in for SkiaSharp.Views.Forms' SKPaintSurfaceEventArgs (not served here): the surface and
+// its image info handed to a paint.
+using System;
+
+namespace SkiaSharp.Views.Forms
+{
+    public class SKPaintSurfaceEventArgs : EventArgs
+    {
+        public SKPaintSurfaceEventArgs(SKSurface surface, SKImageInfo info)
+        {
+            Surface = surface;
+            Info = info;
+        }
+
+        public SKSurface Surface { get; }
+
+        public SKImageInfo Info { get; }
+    }
+}
