@@ -71,7 +71,7 @@ namespace RallaTec.Host
 
         public static Element Find(string text)
         {
-            return FormsPlatform.Invoke(() => Walk(Root).FirstOrDefault(e => string.Equals(TextOf(e)?.Trim(), text, StringComparison.OrdinalIgnoreCase)))
+            return FormsPlatform.Invoke(() => Walk(Root).FirstOrDefault(e => string.Equals(TextOf(e)?.Trim(), text, StringComparison.OrdinalIgnoreCase) || Glyph(e) == text))
                 ?? throw new InvalidOperationException("Nothing shows \"" + text + "\" on " + Page?.GetType().Name + ":" + Environment.NewLine + Screen());
         }
 
@@ -200,5 +200,10 @@ namespace RallaTec.Host
             }
             return item.ToString();
         }
+
+        /// <summary>
+        /// The font glyph an icon image shows (e.g. "\uf067" for a "+" icon), so Find and Tap reach it.
+        /// </summary>
+        static string Glyph(Element e) => ((e as Image)?.Source as FontImageSource)?.Glyph;
     }
 }

@@ -68,13 +68,14 @@ namespace RallaTec.ViewModels.Teachers
                     if(_classList != null)
                     {
                         // Writes the backing field directly, so the teacher's class id and name
-                        // are not rewritten and no SelectedClass change is raised; the picker
-                        // shows the teacher's current class, or nothing when no class matches.
+                        // are not rewritten; the picker shows the teacher's current class, or
+                        // nothing when no class matches.
                         _selectedClass = _classList.Where(x => x.id == Teacher.classId).FirstOrDefault();
                     }
 
                     
                     OnPropertyChanged(nameof(ClassList));
+                    OnPropertyChanged(nameof(SelectedClass));
                 }
             }
         }

@@ -32,7 +32,8 @@ namespace RallaTec.Views.Teachers
         private void DtPckJoin_DateSelected(object sender, DateChangedEventArgs e)
         {
             // The label starts in a lighter color; darkening it once a date is picked signals that
-            // a value is set.
+            // a value is set. The picked date is written into the label, as the model does not notify.
+            LblEndDate.Text = DtPckjoin.Date.ToString("MM/dd/yyyy");
             LblEndDate.TextColor = Colors.AppBlackColor;
         }
 
@@ -264,6 +265,7 @@ namespace RallaTec.Views.Teachers
             joinDisplay.Children.Add(joinIcon);
 
             DtPckjoin = new DatePicker();
+            DtPckjoin.SetBinding(DatePicker.DateProperty, "Teacher.joinDate");
             DtPckjoin.DateSelected += DtPckJoin_DateSelected;
             DtPckjoin.IsVisible = false;
             joinDisplay.Children.Add(DtPckjoin);
