@@ -59,7 +59,7 @@ namespace RallaTec.Host
             item.OnInvoked();
         });
 
-        public static void Back() => Run(() => Page.SendBackButtonPressed());
+        public static void Back() => Run(() => (Application.Current.MainPage.Navigation.ModalStack.LastOrDefault() ?? Application.Current.MainPage).SendBackButtonPressed());
 
         /// <summary>
         /// Every text the page shows, one a line.
@@ -71,7 +71,7 @@ namespace RallaTec.Host
 
         public static Element Find(string text)
         {
-            return FormsPlatform.Invoke(() => Walk(Root).FirstOrDefault(e => string.Equals(TextOf(e)?.Trim(), text, StringComparison.OrdinalIgnoreCase)))
+            return FormsPlatform.Invoke(() => Walk(Root).FirstOrDefault(e => string.Equals(TextOf(e)?.Trim(), text, StringComparison.OrdinalIgnoreCase) || Glyph(e) == text))
                 ?? throw new InvalidOperationException("Nothing shows \"" + text + "\" on " + Page?.GetType().Name + ":" + Environment.NewLine + Screen());
         }
 
@@ -200,5 +200,11 @@ namespace RallaTec.Host
             }
             return item.ToString();
         }
+
+        /// <summary>
+        /// The font glyph (e.g. "\uf067" for "+") or file name (e.g. "submiticon.png") an icon image
+        /// shows, so Find and Tap reach icons that have no text.
+        /// </summary>
+        static string Glyph(Element e) => ((e as Image)?.Source as FontImageSource)?.Glyph ?? ((e as Image)?.Source as FileImageSource)?.File;
     }
 }
