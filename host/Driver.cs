@@ -59,7 +59,7 @@ namespace RallaTec.Host
             item.OnInvoked();
         });
 
-        public static void Back() => Run(() => Page.SendBackButtonPressed());
+        public static void Back() => Run(() => (Application.Current.MainPage.Navigation.ModalStack.LastOrDefault() ?? Application.Current.MainPage).SendBackButtonPressed());
 
         /// <summary>
         /// Every text the page shows, one a line.
@@ -202,8 +202,9 @@ namespace RallaTec.Host
         }
 
         /// <summary>
-        /// The font glyph an icon image shows (e.g. "\uf067" for a "+" icon), so Find and Tap reach it.
+        /// The font glyph (e.g. "\uf067" for "+") or file name (e.g. "submiticon.png") an icon image
+        /// shows, so Find and Tap reach icons that have no text.
         /// </summary>
-        static string Glyph(Element e) => ((e as Image)?.Source as FontImageSource)?.Glyph;
+        static string Glyph(Element e) => ((e as Image)?.Source as FontImageSource)?.Glyph ?? ((e as Image)?.Source as FileImageSource)?.File;
     }
 }
