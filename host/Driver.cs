@@ -200,5 +200,14 @@ namespace RallaTec.Host
             }
             return item.ToString();
         }
+
+        /// <summary>
+        /// Taps the shown icon (it has no text) by its image file ("profilecameraicon.png") or by the
+        /// command of its view model that its tap runs ("MenuCommand", "BackCommand").
+        /// </summary>
+        public static void TapIcon(string name) => Run(() => Fire(Walk(Root).OfType<View>().First(v =>
+            Ancestors(v).OfType<VisualElement>().All(e => e.IsVisible) && (((v as Image)?.Source as FileImageSource)?.File == name
+            || v.BindingContext?.GetType().GetProperty(name) is PropertyInfo p
+            && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any(t => t.Command != null && t.Command == p.GetValue(v.BindingContext))))));
     }
 }

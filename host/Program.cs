@@ -1,6 +1,7 @@
 // The start: what MainActivity and the platform's services do on a phone. Prints each page as it
 // shows and every dialog, and takes the person's actions as lines on stdin until it closes:
 //   tap TEXT | type FIELD = VALUE | swipe TEXT | back | show
+//   tapicon FILE-OR-COMMAND (an icon without text: its image file, or the command its tap runs)
 //   answer BUTTON (next alert or action sheet) | confirm yes|no | choose ENTRY (next dialog of the app)
 //   pick FILE (next file picked) | photo FILE (next gallery picture) | sleep | resume
 using System;
@@ -32,6 +33,7 @@ while ((line = Console.ReadLine()) != null)
                 break;
             case "swipe": Driver.Swipe(argument); break;
             case "back": Driver.Back(); break;
+            case "tapicon": Driver.TapIcon(argument); break;
             case "show": Console.WriteLine(Driver.Screen()); break;
             case "answer": FormsPlatform.Answers.Enqueue(argument); break;
             case "confirm": UserDialogs.ConfirmAnswers.Enqueue(argument.Equals("yes", StringComparison.OrdinalIgnoreCase)); break;

@@ -233,7 +233,7 @@ namespace RallaTec
                     if (isAlive)
                     {
                         Utility.RemoveAllLocalRecord();
-                        Application.Current.MainPage = new LoginPage();
+                        Application.Current.MainPage = new NavigationPage(new LoginPage());
                         masterDetailPage.IsPresented = false;
                     }
 

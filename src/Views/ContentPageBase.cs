@@ -40,7 +40,7 @@ namespace RallaTec.Views
                     await DisplayAlert("Login expired", "You need to login again", "Ok");
                     Utility.RemoveAllLocalRecord();
                     // Replacing MainPage discards the current navigation stack.
-                    Application.Current.MainPage = new LoginPage(); ;
+                    Application.Current.MainPage = new NavigationPage(new LoginPage()); ;
                     App.masterDetailPage.IsPresented = false;
                 }
             }

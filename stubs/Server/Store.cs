@@ -201,7 +201,8 @@ public sealed class Store
             },
             defaults: new() { ["startDate"] = () => Json.Now() });
         Students = new(["id", "name", "classId", "profilePic", "detail", "dob", "note", "joinDate", "address", "email",
-            "username", "password", "userRole", "isActive", "createdBy", "createdDate", "updatedBy", "updatedDate"],
+            "username", "password", "userRole", "isActive", "createdBy", "createdDate", "updatedBy", "updatedDate",
+            "studentDeviceId", "studentDeviceType", "studentDeviceToken"],
             derive: (row, o) =>
             {
                 o["className"] = Copy(Classes.Find(row["classId"])?["name"]);

@@ -84,9 +84,9 @@ namespace RallaTec.ViewModels.Login
                     var data = await _businessCode.ForgotPasswordApi(new ForgotPasswordRequestModel(), UserEmail);
                     // The server's message is shown without waiting, so the login page opens while
                     // the alert is still visible.
-                    UserDialog.Alert(data.message, "OK", null);
+                    UserDialog.Alert(data.message, null, "OK");
                     
-                    App.Current.MainPage = new LoginPage();
+                    App.Current.MainPage = new NavigationPage(new LoginPage());
 
                     #endregion
                 }

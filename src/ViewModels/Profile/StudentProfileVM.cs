@@ -403,6 +403,7 @@ namespace RallaTec.ViewModels.Profile
                     if (_businessCode != null)
                     {
                         GetProfileDetailData = (await _businessCode.GetProfileDetailApi(LocalStorage.GeneralUserId)).data;
+                        StudentProfilePicture = GetProfileDetailData.ProfilePicture;
 
                         UserDialog.HideLoading();
                     }

@@ -21,7 +21,7 @@ namespace RallaTec.Views.Login
             {
                 // Replaces the root page rather than pushing, so there is no back navigation to
                 // this screen.
-                Application.Current.MainPage = new LoginPage();
+                Application.Current.MainPage = new NavigationPage(new LoginPage());
             }
             catch (Exception ex)
             {

@@ -146,7 +146,7 @@ namespace RallaTec.Views.Menu
             {
                 // Local records are cleared before the sign-in page is shown.
                 Utilities.Utility.RemoveAllLocalRecord();
-                Application.Current.MainPage = new LoginPage();
+                Application.Current.MainPage = new NavigationPage(new LoginPage());
                 App.masterDetailPage.IsPresented = false;
             }
         }

@@ -250,7 +250,7 @@ namespace RallaTec.Views.Profile
                 VerticalOptions = LayoutOptions.CenterAndExpand,
                 StyleId = "imgUserProfile"
             };
-            imgUserProfile.SetBinding(Image.SourceProperty, "GetProfileDetailData.ProfilePicture");
+            imgUserProfile.SetBinding(Image.SourceProperty, "StudentProfilePicture");
             Grid.SetRow(imgUserProfile, 0);
             bodyGrid.Children.Add(imgUserProfile);
 
