@@ -200,5 +200,13 @@ namespace RallaTec.Host
             }
             return item.ToString();
         }
+
+        /// <summary>
+        /// Taps the icon (an image without text) that shows this file or font glyph, e.g.
+        /// "submiticon.png" or "f05a".
+        /// </summary>
+        public static void TapIcon(string icon) => Run(() => Fire(Walk(Root).FirstOrDefault(e => e is Image image
+                && (image.Source is FileImageSource file && file.File == icon || image.Source is FontImageSource font && ((int)font.Glyph[0]).ToString("x") == icon))
+            ?? throw new InvalidOperationException("No icon " + icon + " on " + Page?.GetType().Name)));
     }
 }

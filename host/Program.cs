@@ -1,6 +1,6 @@
 // The start: what MainActivity and the platform's services do on a phone. Prints each page as it
 // shows and every dialog, and takes the person's actions as lines on stdin until it closes:
-//   tap TEXT | type FIELD = VALUE | swipe TEXT | back | show
+//   tap TEXT | icon FILE-OR-GLYPH-HEX | type FIELD = VALUE | swipe TEXT | back | show
 //   answer BUTTON (next alert or action sheet) | confirm yes|no | choose ENTRY (next dialog of the app)
 //   pick FILE (next file picked) | photo FILE (next gallery picture) | sleep | resume
 using System;
@@ -26,6 +26,7 @@ while ((line = Console.ReadLine()) != null)
         switch (parts[0])
         {
             case "tap": Driver.Tap(argument); break;
+            case "icon": Driver.TapIcon(argument); break;
             case "type":
                 var field = argument.Split('=', 2);
                 Driver.Type(field[0].Trim(), field[1].Trim());

@@ -13,6 +13,6 @@ namespace RallaTec.Models.Sqlite
         [SQLite.PrimaryKey, SQLite.AutoIncrement]
         public int Id { get; set; }
         public int AssessmentId { get; set; }
-        public Stream AssessmentStream { get; set; }
+        public byte[] AssessmentStream { get; set; }
     }
 }

@@ -263,6 +263,7 @@ namespace RallaTec.ViewModels.Students
 
                         await Navigation.PushAsync(page);
                     }
+                    else await UserDialogs.Instance.AlertAsync("The student has not answered this assessment yet.", "Alert", "Ok");
                 }
                 else
                 {
