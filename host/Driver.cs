@@ -208,12 +208,14 @@ namespace RallaTec.Host
         static string Glyph(Element e) => ((e as Image)?.Source as FontImageSource)?.Glyph ?? ((e as Image)?.Source as FileImageSource)?.File;
 
         /// <summary>
-        /// Taps the shown icon (it has no text) by its image file ("profilecameraicon.png") or by the
-        /// command of its view model that its tap runs ("MenuCommand", "BackCommand").
+        /// Taps the shown icon (it has no text) by its image file ("profilecameraicon.png"), its font
+        /// glyph in hex ("f104"), or the command of its view model that its tap runs ("MenuCommand").
         /// </summary>
-        public static void TapIcon(string name) => Run(() => Fire(Walk(Root).OfType<View>().First(v =>
-            Ancestors(v).OfType<VisualElement>().All(e => e.IsVisible) && (((v as Image)?.Source as FileImageSource)?.File == name
+        public static void TapIcon(string name) => Run(() => Fire(Walk(Root).OfType<View>().FirstOrDefault(v =>
+            Ancestors(v).OfType<VisualElement>().All(e => e.IsVisible) && (Glyph(v) == name
+            || ((v as Image)?.Source as FontImageSource)?.Glyph is string glyph && ((int)glyph[0]).ToString("x") == name
             || v.BindingContext?.GetType().GetProperty(name) is PropertyInfo p
-            && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any(t => t.Command != null && t.Command == p.GetValue(v.BindingContext))))));
+            && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any(t => t.Command != null && t.Command == p.GetValue(v.BindingContext))))
+            ?? throw new InvalidOperationException("No icon " + name + " on " + Page?.GetType().Name)));
     }
 }

@@ -1,7 +1,7 @@
 // The start: what MainActivity and the platform's services do on a phone. Prints each page as it
 // shows and every dialog, and takes the person's actions as lines on stdin until it closes:
 //   tap TEXT | type FIELD = VALUE | swipe TEXT | back | show
-//   tapicon FILE-OR-COMMAND (an icon without text: its image file, or the command its tap runs)
+//   tapicon ICON (an icon without text: its image file, font glyph in hex, or the command its tap runs)
 //   answer BUTTON (next alert or action sheet) | confirm yes|no | choose ENTRY (next dialog of the app)
 //   pick FILE (next file picked) | photo FILE (next gallery picture) | sleep | resume
 using System;
@@ -27,6 +27,7 @@ while ((line = Console.ReadLine()) != null)
         switch (parts[0])
         {
             case "tap": Driver.Tap(argument); break;
+            
             case "type":
                 var field = argument.Split('=', 2);
                 Driver.Type(field[0].Trim(), field[1].Trim());
