@@ -200,5 +200,12 @@ namespace RallaTec.Host
             }
             return item.ToString();
         }
+
+        /// <summary>
+        /// Touches the shown canvas (SKCanvasView) at a point in its pixels, as a finger would.
+        /// </summary>
+        public static void Touch(float x, float y) => Run(() =>
+            ((SkiaSharp.Views.Forms.ISKCanvasViewController)Walk(Root).OfType<SkiaSharp.Views.Forms.SKCanvasView>().First())
+                .OnTouch(new SkiaSharp.Views.Forms.SKTouchEventArgs(SkiaSharp.Views.Forms.SKTouchAction.Pressed, new SkiaSharp.SKPoint(x, y))));
     }
 }

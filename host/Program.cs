@@ -1,6 +1,6 @@
 // The start: what MainActivity and the platform's services do on a phone. Prints each page as it
 // shows and every dialog, and takes the person's actions as lines on stdin until it closes:
-//   tap TEXT | type FIELD = VALUE | swipe TEXT | back | show
+//   tap TEXT | type FIELD = VALUE | swipe TEXT | back | show | touch X Y (canvas pixels)
 //   answer BUTTON (next alert or action sheet) | confirm yes|no | choose ENTRY (next dialog of the app)
 //   pick FILE (next file picked) | photo FILE (next gallery picture) | sleep | resume
 using System;
@@ -32,6 +32,10 @@ while ((line = Console.ReadLine()) != null)
                 break;
             case "swipe": Driver.Swipe(argument); break;
             case "back": Driver.Back(); break;
+            case "touch":
+                var point = argument.Split(' ', 2);
+                Driver.Touch(float.Parse(point[0]), float.Parse(point[1]));
+                break;
             case "show": Console.WriteLine(Driver.Screen()); break;
             case "answer": FormsPlatform.Answers.Enqueue(argument); break;
             case "confirm": UserDialogs.ConfirmAnswers.Enqueue(argument.Equals("yes", StringComparison.OrdinalIgnoreCase)); break;

@@ -47,7 +47,7 @@ namespace RallaTec.CustomControls
           BindableProperty.Create(nameof(ListB), typeof(IList<object>), typeof(MatchTheBoxesSkia), new List<object>(), BindingMode.OneWay);
 
         public static readonly BindableProperty ConnectionsProperty =
-         BindableProperty.Create(nameof(Connections), typeof(Dictionary<object, object>), typeof(MatchTheBoxesSkia), new Dictionary<object, object>(), BindingMode.OneWay);
+         BindableProperty.Create(nameof(Connections), typeof(Dictionary<object, object>), typeof(MatchTheBoxesSkia), null, BindingMode.OneWay, defaultValueCreator: b => new Dictionary<object, object>());
 
         int canvasWidth, canvasHeight;
 
@@ -185,8 +185,7 @@ namespace RallaTec.CustomControls
                     return;
                 SetValue(ListAProperty, value);
                 lhsList.Clear();
-                // This clears the dictionary held by the property. Without a set Connections, that
-                // is the shared default instance.
+                // This clears the dictionary held by the property; each control has its own.
                 Connections.Clear();
                 InvalidateSurface();
             }

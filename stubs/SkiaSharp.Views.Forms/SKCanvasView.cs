@@ -81,6 +81,11 @@ namespace SkiaSharp.Views.Forms
         {
             if (EnableTouchEvents)
             {
+                // A person touches what is on screen: a renderer has painted the view by then.
+                if (CanvasSize.IsEmpty)
+                {
+                    InvalidateSurface();
+                }
                 OnTouch(e);
             }
         }

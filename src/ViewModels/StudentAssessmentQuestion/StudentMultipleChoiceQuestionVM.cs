@@ -139,6 +139,13 @@ namespace RallaTec.ViewModels.StudentAssessmentQuestion
                     }
                 }
             }
+            else
+            {
+                // Options from the key start unchosen, so its correct flag is not taken as the
+                // student's choice.
+                foreach (var item in questions)
+                    item.value = false;
+            }
             MultipleChoiceQuestionList = new ObservableCollection<MultipleChoiceModel>(questions);
         }
         /// <summary>

@@ -55,7 +55,7 @@ namespace RallaTec.ViewModels.Students
             {
                 if (_assessmentQuestions == value) return;
                 _assessmentQuestions = value;
-                OnPropertyChanged("GetAllAssessmentQuestion");
+                OnPropertyChanged(nameof(AssessmentQuestions));
             }
         }
 
@@ -157,6 +157,11 @@ namespace RallaTec.ViewModels.Students
                     if (studentAssessment.examType == AssessmentType.SelfCreated)
                     {
                         await GetAllAssessmentQuestionDetail(studentAssessment.assesmentId);
+                        if (AssessmentQuestions == null || AssessmentQuestions.Count == 0)
+                        {
+                            await UserDialog.AlertAsync("This assessment has no questions yet", "No questions");
+                            return;
+                        }
 
                         LocalStorage.GeneralIsExamStarted = "True";
                         LocalStorage.GeneralExamEndTime = studentAssessment.endDate.ToString();

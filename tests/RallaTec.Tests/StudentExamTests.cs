@@ -1,0 +1,251 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Acr.UserDialogs;
+using GalaSoft.MvvmLight.Ioc;
+using Newtonsoft.Json;
+using Plugin.Connectivity;
+using RallaTec.BusinessCode;
+using RallaTec.Common;
+using RallaTec.Helpers;
+using RallaTec.Host;
+using RallaTec.Models.Accounts;
+using RallaTec.Models.Assessment;
+using RallaTec.Models.AssessmentQuestion;
+using RallaTec.Models.Class;
+using RallaTec.Models.Student;
+using RallaTec.Models.StudentAssessment;
+using RallaTec.Platform;
+using RallaTec.Views.StudentAssessmentQuestion;
+using RallaTec.Views.Students;
+using SkiaSharp;
+using Syncfusion.SfImageEditor.XForms;
+using Xamarin.Forms;
+using Xunit;
+
+namespace RallaTec.Tests
+{
+    public class StudentExamTests : TestApp
+    {
+        static IBusinessCode Code => SimpleIoc.Default.GetInstance<IBusinessCode>();
+
+        [Fact]
+        public void StudentOpensOwnExamFromHomeAnswersAndSubmits()
+        {
+            var code = SeedClass(out var classId);
+            SeedExam(classId, "Empty quiz");
+            var quizId = SeedExam(classId, "Body quiz", MultipleChoice(), MatchBox(("Cat", "Meow")), TextBox("Heart"));
+            SignInAsStudent(code);
+
+            // The login opens the first new assessment, which has no questions: the home list stays.
+            Assert.Contains("alert: No questions: This assessment has no questions yet", UserDialogs.Shown);
+            Assert.IsType<StudentMainPage>(Page);
+            Assert.Contains("Hello, Ann Lee", Driver.Screen());
+            Assert.Equal(Color.FromHex("#fc2852"), ((Label)Driver.Find("(New Assessment)")).TextColor);
+            Assert.Equal("", LocalStorage.GeneralIsExamStarted);
+
+            Driver.Tap("Body quiz");
+            Assert.IsType<StudentMultipleChoiceQuestion>(Page);
+            Assert.Equal("True", LocalStorage.GeneralIsExamStarted);
+            Driver.Tap("Heart");
+            Driver.Tap("Next");
+            Assert.IsType<StudentMatchBoxQuestionPage>(Page);
+            Driver.Tap("Back");
+            Assert.IsType<StudentMultipleChoiceQuestion>(Page);
+            Driver.Tap("Next");
+            Driver.Tap("Next");
+            Driver.Type("type answer here", "heart");
+            Driver.Tap("Next");
+            Assert.Contains("You have reached the end of Body quiz. Tap Submit to send your answers.", Driver.Screen());
+            Offline(() => Driver.Tap("Submit"));
+            Assert.Equal(StudentAssessmentStatus.New, Row(quizId).assessmentStatus);
+            Assert.Equal("True", LocalStorage.GeneralIsExamStarted);
+            Driver.Tap("Submit");
+            Driver.Tap("OK");
+
+            Assert.IsType<StudentMainPage>(Page);
+            Assert.Contains("(submitted - pending score)", Driver.Screen());
+            Assert.Equal("", LocalStorage.GeneralIsExamStarted);
+            Assert.Equal(StudentAssessmentStatus.Submitted, Row(quizId).assessmentStatus);
+            Assert.Equal(new[] { 1, 0, 1 }, Answers(quizId).Select(a => a.Mark));
+            Driver.Tap("Body quiz");
+            Assert.Contains("alert: You have already submitted this assessment: Please wait for your teacher to mark", UserDialogs.Shown);
+            Assert.Empty(FormsPlatform.Errors);
+        }
+
+        [Fact]
+        public void MultipleChoiceScoresOnlyTheChosenOption()
+        {
+            var code = SeedClass(out var classId);
+            var quizId = SeedExam(classId, "Choice quiz", MultipleChoice(), MultipleChoice());
+            SignInAsStudent(code);
+
+            Offline(() => Driver.Tap("Next"));
+            Assert.IsType<StudentMultipleChoiceQuestion>(Page);
+            Assert.Empty(Answers(quizId));
+
+            // Next without a choice: the key's correct option is not taken as chosen.
+            Driver.Tap("Next");
+            var answer = Answers(quizId).Single();
+            Assert.Equal(0, answer.Mark);
+            Assert.DoesNotContain(JsonConvert.DeserializeObject<List<MultipleChoiceModel>>(answer.StudentAnswerJson), o => o.value);
+
+            Driver.Tap("Back");
+            Driver.Tap("Lung");
+            Driver.Tap("Heart");
+            Driver.Tap("Next");
+            answer = Answers(quizId).Single();
+            Assert.Equal(1, answer.Mark);
+            Assert.Equal(new[] { "Heart" }, JsonConvert.DeserializeObject<List<MultipleChoiceModel>>(answer.StudentAnswerJson).Where(o => o.value).Select(o => o.text));
+        }
+
+        [Fact]
+        public void MatchBoxScoresEachRightPairAndTheNextQuestionStartsWithoutPairs()
+        {
+            var code = SeedClass(out var classId);
+            var first = MatchBox(("Cat", "Meow"), ("Dog", "Woof"));
+            var second = MatchBox(("Hen", "Cluck"), ("Cow", "Moo"));
+            var quizId = SeedExam(classId, "Match quiz", first, second);
+            SignInAsStudent(code);
+
+            Connect(first, "Cat", "Woof");
+            Connect(first, "Dog", "Woof");
+            Connect(first, "Cat", "Meow");
+            Driver.Tap("Next");
+            Assert.Empty(FormsPlatform.Invoke(() => ((StudentMatchBoxQuestionPage)Page).FindByName<CustomControls.MatchTheBoxesSkia>("matchTheBoxesView").Connections));
+            Connect(second, "Hen", "Moo");
+            Driver.Tap("Next");
+
+            var answers = Answers(quizId);
+            Assert.Equal(new[] { 2, 0 }, answers.Select(a => a.Mark));
+            Assert.Equal(new[] { "Cat-Meow", "Dog-Woof" }, Pairs(answers[0]).OrderBy(p => p));
+            Assert.Equal(new[] { "Hen-Moo" }, Pairs(answers[1]));
+            Assert.Empty(FormsPlatform.Errors);
+        }
+
+        [Fact]
+        public void TextBoxPlacesAnEntryPerTextAndScoresMatchingTexts()
+        {
+            var code = SeedClass(out var classId);
+            var quizId = SeedExam(classId, "Label quiz", TextBox("Heart", "Lung"));
+            SignInAsStudent(code);
+
+            var page = (StudentTextBoxQuestionPage)Page;
+            var editor = FormsPlatform.Invoke(() => page.FindByName<SfImageEditor>("ImageEditor"));
+            // The stand-in platform lays nothing out: size the picture's layout, then the page, as a
+            // renderer's layout pass would.
+            FormsPlatform.Invoke(() => ((AbsoluteLayout)editor.Parent).Layout(new Rectangle(0, 40, 360, 540)));
+            FormsPlatform.Invoke(() => page.Layout(new Rectangle(0, 0, 360, 640)));
+            var entries = FormsPlatform.Invoke(() => ((AbsoluteLayout)editor.Parent).Children.OfType<Entry>().ToList());
+            Assert.Equal(2, entries.Count);
+            var bounds = editor.ActualImageRenderedBounds;
+            Assert.Equal(new Point(bounds.X + 0.1 * bounds.Width, bounds.Y + 0.2 * bounds.Height), AbsoluteLayout.GetLayoutBounds(entries[0]).Location);
+
+            FormsPlatform.Invoke(() => entries[0].Text = "HEART");
+            FormsPlatform.Invoke(() => entries[1].Text = "liver");
+            FormsPlatform.Invoke(() => editor.DrawPath(new Point(10, 10), new Point(40, 30)));
+            Driver.Tap("Next");
+
+            var answer = Answers(quizId).Single();
+            Assert.Equal(1, answer.Mark);
+            Assert.Equal(new[] { "HEART", "liver" }, JsonConvert.DeserializeObject<SfImageEditorModel>(answer.StudentAnswerJson).shapes.Select(s => s.Text));
+            Assert.Equal("path", JsonConvert.DeserializeObject<SfImageEditorModel>(answer.StudentDrawing).shapes.Single().Type);
+            Assert.Empty(FormsPlatform.Errors);
+        }
+
+        static string SeedClass(out string classId)
+        {
+            var login = Code.LoginApi(new LoginRequestModel { email = TeacherEmail, password = TeacherPassword }).Result;
+            LocalStorage.GeneralAuthorizationToken = login.access_token;
+            var added = new ClassModel { id = Guid.NewGuid().ToString(), name = "Exam class", teacherId = login.teacherId, startDate = DateTime.Today };
+            Code.AddClassesApi(added).Wait();
+            Code.AddStudentApi(new AddStudentRequestModel { name = "Ann Lee", classId = added.id }).Wait();
+            classId = added.id;
+            return Code.GetAllClassesApi().Result.data.Single(c => c.id == added.id).code;
+        }
+
+        static string SeedExam(string classId, string name, params ExamQuestion[] questions)
+        {
+            var assessment = new AssessmentModel { id = Guid.NewGuid().ToString(), name = name, classId = classId, examType = AssessmentType.SelfCreated, totalMarks = 5 };
+            Code.AddAssessmentApi(assessment).Wait();
+            foreach (var question in questions)
+            {
+                question.assessmentID = assessment.id;
+                Code.AddAssessmentQuestion(question).Wait();
+            }
+            return assessment.id;
+        }
+
+        static void SignInAsStudent(string code)
+        {
+            LocalStorage.GeneralAuthorizationToken = string.Empty;
+            UserDialogs.Shown.Clear();
+            Driver.Type("Please enter your name", "Ann Lee");
+            Driver.Type("Class Code", code);
+            Driver.Tap("Login");
+        }
+
+        static void Offline(Action action)
+        {
+            CrossConnectivity.Current.IsConnected = false;
+            try
+            {
+                action();
+            }
+            finally
+            {
+                CrossConnectivity.Current.IsConnected = true;
+            }
+            Assert.Contains("alert: Alert: No Network Connection found, Please try again!", UserDialogs.Shown);
+        }
+
+        static StudentAssessment Row(string assessmentId) =>
+            Code.GetAllStudentAssessmentApi(LocalStorage.GeneralStudentId).Result.data.Single(a => a.assesmentId == assessmentId);
+
+        static List<StudentAssessmentAnswer> Answers(string assessmentId) => Code.GetStudentAnswers(LocalStorage.GeneralStudentId, assessmentId).Result;
+
+        static ExamQuestion MultipleChoice() => new ExamQuestion
+        {
+            id = Guid.NewGuid().ToString(),
+            questionType = QuestionType.MultipleChoices,
+            question = "Which organ pumps blood?",
+            answerJson = JsonConvert.SerializeObject(new[] { new { text = "Lung", value = false }, new { text = "Heart", value = true }, new { text = "Liver", value = false } })
+        };
+
+        static ExamQuestion MatchBox(params (string a, string b)[] pairs)
+        {
+            var model = new MatchBoxModel();
+            model.Answers.AddRange(pairs.Select(p => new MatchBox { PartA = new MatchBoxPart { Text = p.a }, PartB = new MatchBoxPart { Text = p.b } }));
+            model.GenerateRandomPartB();
+            return new ExamQuestion { questionType = QuestionType.MatchTheBoxes, question = "Match them", answerJson = JsonConvert.SerializeObject(model) };
+        }
+
+        static ExamQuestion TextBox(params string[] texts)
+        {
+            var shapes = texts.Select((t, i) => new SfShape { Type = "text", Text = t, FontSize = 16, Opacity = 1, RatioFrame = new SfRect { x = 10 + 50 * i, y = 20 + 30 * i, width = 12, height = 6 } });
+            using (var bitmap = new SKBitmap(40, 30))
+            {
+                return new ExamQuestion
+                {
+                    questionType = QuestionType.TextBoxes,
+                    question = "Label the organs",
+                    answerJson = JsonConvert.SerializeObject(new SfImageEditorModel { IsVisible = true, shapes = shapes.ToList() }),
+                    backgroundImage = Convert.ToBase64String(SKImage.FromBitmap(bitmap).Encode().ToArray()),
+                    backgroundImageType = ".png"
+                };
+            }
+        }
+
+        // Taps the left box showing a, then the right box showing b, on the default 1000x800 canvas
+        // (two rows: boxes 350 high, 100 apart; columns 400 wide).
+        static void Connect(ExamQuestion question, string a, string b)
+        {
+            var model = JsonConvert.DeserializeObject<MatchBoxModel>(question.answerJson);
+            Driver.Touch(200, 180 + 450 * model.Answers.FindIndex(x => x.PartA.Text == a));
+            Driver.Touch(800, 180 + 450 * model.RandomPartB.FindIndex(x => x.Text == b));
+        }
+
+        static IEnumerable<string> Pairs(StudentAssessmentAnswer answer) =>
+            JsonConvert.DeserializeObject<MatchBoxModel>(answer.StudentAnswerJson).Answers.Select(x => x.PartA.Text + "-" + x.PartB.Text);
+    }
+}
