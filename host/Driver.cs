@@ -217,5 +217,12 @@ namespace RallaTec.Host
             || v.BindingContext?.GetType().GetProperty(name) is PropertyInfo p
             && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any(t => t.Command != null && t.Command == p.GetValue(v.BindingContext))))
             ?? throw new InvalidOperationException("No icon " + name + " on " + Page?.GetType().Name)));
+
+        /// <summary>
+        /// Touches the shown canvas (SKCanvasView) at a point in its pixels, as a finger would.
+        /// </summary>
+        public static void Touch(float x, float y) => Run(() =>
+            ((SkiaSharp.Views.Forms.ISKCanvasViewController)Walk(Root).OfType<SkiaSharp.Views.Forms.SKCanvasView>().First())
+                .OnTouch(new SkiaSharp.Views.Forms.SKTouchEventArgs(SkiaSharp.Views.Forms.SKTouchAction.Pressed, new SkiaSharp.SKPoint(x, y))));
     }
 }
