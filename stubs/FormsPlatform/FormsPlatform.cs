@@ -1,7 +1,7 @@
 // Stand-in for the phone platform: what MainActivity and the Xamarin.Forms renderers do for the app,
 // for a console with no screen. Init sets up the device; LoadApplication starts the app; the rest is
 // for whoever drives it (the host, a test): answers for dialogs, the dialogs shown, the page on
-// screen, and waiting until the UI thread has nothing left to do.
+// screen, waiting until the UI thread has nothing left to do, and running the started timers now.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -21,7 +21,7 @@ namespace RallaTec.Platform
         private static readonly object Gate = new object();
         private static readonly List<AlertRecord> AlertList = new List<AlertRecord>();
         private static readonly List<Exception> ErrorList = new List<Exception>();
-        private static readonly List<Timer> Timers = new List<Timer>();
+        private static readonly Dictionary<Timer, Action> Timers = new Dictionary<Timer, Action>();
         private static PageLifecycle _lifecycle;
 
         /// <summary>The folder given to Init: Application.Properties and the image cache live here.</summary>
@@ -78,7 +78,7 @@ namespace RallaTec.Platform
                 _lifecycle = null;
                 lock (Gate)
                 {
-                    foreach (var timer in Timers)
+                    foreach (var timer in Timers.Keys)
                     {
                         timer.Dispose();
                     }
@@ -142,9 +142,22 @@ namespace RallaTec.Platform
             timer = new Timer(_ => UiDispatcher.Post(() => Tick(timer, interval, callback)));
             lock (Gate)
             {
-                Timers.Add(timer);
+                Timers.Add(timer, () => Tick(timer, interval, callback));
             }
             timer.Change(interval, Timeout.InfiniteTimeSpan);
+        }
+
+        /// <summary>Runs each started Device.StartTimer callback now, on the UI thread, as if its
+        /// interval had passed (each then waits a whole interval again), so a test need not wait
+        /// for it.</summary>
+        public static void RunTimers()
+        {
+            List<Action> ticks;
+            lock (Gate)
+            {
+                ticks = Timers.Values.ToList();
+            }
+            Invoke(() => ticks.ForEach(tick => tick()));
         }
 
         internal static void OnPageShown(Page page)
@@ -199,7 +212,7 @@ namespace RallaTec.Platform
         {
             lock (Gate)
             {
-                return Timers.Contains(timer);
+                return Timers.ContainsKey(timer);
             }
         }
     }
