@@ -71,14 +71,15 @@ namespace RallaTec.Host
 
         public static Element Find(string text)
         {
-            return FormsPlatform.Invoke(() => Walk(Root).FirstOrDefault(e => string.Equals(TextOf(e)?.Trim(), text, StringComparison.OrdinalIgnoreCase)))
+            return FormsPlatform.Invoke(() => Walk(Root).FirstOrDefault(e => string.Equals(TextOf(e)?.Trim(), text, StringComparison.OrdinalIgnoreCase) || Glyph(e) == text))
                 ?? throw new InvalidOperationException("Nothing shows \"" + text + "\" on " + Page?.GetType().Name + ":" + Environment.NewLine + Screen());
         }
 
         static Element FindField(string field)
         {
             var element = Page.FindByName<Element>(field)
-                ?? Walk(Root).FirstOrDefault(e => e is InputView && (e as Entry)?.Placeholder == field || (e as Editor)?.Placeholder == field || (e as Picker)?.Title == field);
+                ?? Walk(Root).Where(e => e is InputView && (e as Entry)?.Placeholder == field || (e as Editor)?.Placeholder == field || (e as Picker)?.Title == field)
+                    .OrderBy(e => !string.IsNullOrEmpty((e as InputView)?.Text)).FirstOrDefault(); // an empty field (showing its placeholder) first
             if (element == null)
             {
                 // A field without a name or placeholder stands in the row after its label.
@@ -200,5 +201,11 @@ namespace RallaTec.Host
             }
             return item.ToString();
         }
+
+        /// <summary>
+        /// The font glyph (e.g. "\uf067" for "+") or file name (e.g. "submiticon.png") an icon image
+        /// shows, so Find and Tap reach icons that have no text.
+        /// </summary>
+        static string Glyph(Element e) => ((e as Image)?.Source as FontImageSource)?.Glyph ?? ((e as Image)?.Source as FileImageSource)?.File;
     }
 }

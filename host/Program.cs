@@ -1,6 +1,6 @@
 // The start: what MainActivity and the platform's services do on a phone. Prints each page as it
 // shows and every dialog, and takes the person's actions as lines on stdin until it closes:
-//   tap TEXT | type FIELD = VALUE | swipe TEXT | back | show
+//   tap TEXT | type FIELD = VALUE (\n in FIELD: a line break) | swipe TEXT | back | show
 //   answer BUTTON (next alert or action sheet) | confirm yes|no | choose ENTRY (next dialog of the app)
 //   pick FILE (next file picked) | photo FILE (next gallery picture) | sleep | resume
 using System;
@@ -28,7 +28,7 @@ while ((line = Console.ReadLine()) != null)
             case "tap": Driver.Tap(argument); break;
             case "type":
                 var field = argument.Split('=', 2);
-                Driver.Type(field[0].Trim(), field[1].Trim());
+                Driver.Type(field[0].Trim().Replace("\\n", "\n"), field[1].Trim());
                 break;
             case "swipe": Driver.Swipe(argument); break;
             case "back": Driver.Back(); break;

@@ -1,5 +1,6 @@
 // Stand-in for Syncfusion's SfPopupLayout (not served here): holds its PopupView as content, shows
-// it only while IsOpen, and builds the popup's content from ContentTemplate each time it opens.
+// it only while IsOpen, and builds the popup's content from ContentTemplate each time it opens, with
+// its footer buttons (AcceptButtonText, DeclineButtonText) under it.
 using Xamarin.Forms;
 
 namespace Syncfusion.XForms.PopupLayout
@@ -41,7 +42,11 @@ namespace Syncfusion.XForms.PopupLayout
             {
                 return;
             }
-            popup.Content = open ? popup.ContentTemplate?.CreateContent() as View : null;
+            var accept = new Button { Text = popup.AcceptButtonText };
+            var decline = new Button { Text = popup.DeclineButtonText, IsVisible = popup.AppearanceMode == AppearanceMode.TwoButton };
+            accept.Clicked += (sender, e) => popup.Accept();
+            decline.Clicked += (sender, e) => popup.Decline();
+            popup.Content = open ? new StackLayout { Children = { popup.ContentTemplate?.CreateContent() as View ?? new ContentView(), accept, decline } } : null;
             popup.IsVisible = open;
         }
     }

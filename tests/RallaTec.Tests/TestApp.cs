@@ -45,5 +45,16 @@ namespace RallaTec.Tests
             Driver.Type("Password", TeacherPassword);
             Driver.Tap("Login");
         }
+
+        /// <summary>
+        /// Waits up to 10 s for work a page starts without awaiting it (which WaitIdle cannot see).
+        /// </summary>
+        protected static void WaitUntil(Func<bool> condition)
+        {
+            for (var i = 0; i < 200 && !condition(); i++)
+            {
+                System.Threading.Thread.Sleep(50);
+            }
+        }
     }
 }

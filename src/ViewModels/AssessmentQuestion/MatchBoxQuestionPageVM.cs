@@ -108,7 +108,7 @@ namespace RallaTec.ViewModels.AssessmentQuestion
             else  if (!string.IsNullOrWhiteSpace(ExamQuestion.answerJson))
             {
                 // The saved pairs are rebuilt from the answer JSON. When an existing question has
-                // empty JSON, MatchBoxModel stays null and the list built below throws.
+                // empty JSON, MatchBoxModel keeps its empty start value.
                 MatchBoxModel = JsonConvert.DeserializeObject<MatchBoxModel>(ExamQuestion.answerJson);
             }
 
@@ -139,7 +139,7 @@ namespace RallaTec.ViewModels.AssessmentQuestion
             }
         }
 
-        public MatchBoxModel MatchBoxModel { get; private set; }
+        public MatchBoxModel MatchBoxModel { get; private set; } = new MatchBoxModel();
 
         ObservableCollection<MatchBox> _MatchBoxQuestionList;
         public ObservableCollection<MatchBox> MatchBoxQuestionList

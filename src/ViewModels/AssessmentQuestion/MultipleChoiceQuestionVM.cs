@@ -329,11 +329,12 @@ namespace RallaTec.ViewModels.AssessmentQuestion
                 {
                     if (_businessCode != null)
                     {
-                        // The add request builds a new object without ExamQuestion.id, so the GUID
-                        // made in the constructor is not sent. The background image comes from
-                        // ExamQuestion, where ChangePhotoAsync or the remove option has set it.
+                        // The add sends the GUID made in the constructor, so later updates name
+                        // the same question. The background image comes from ExamQuestion, where
+                        // ChangePhotoAsync or the remove option has set it.
                         ExamQuestion examQuestion = new ExamQuestion
                         {
+                            id = ExamQuestion.id,
                             assessmentID = AssessmentDetail.id,
                             question = this.MultipleChoiceQuestion,
                             questionType = QuestionType.MultipleChoices,

@@ -25,9 +25,7 @@ namespace RallaTec.ViewModels.AssessmentQuestion
     public class TextBoxQuestionPageVM : BaseViewModel
     {
         /// <summary>
-        /// A plain white 800 by 600 PNG. The editor shows it until a photo is chosen, and it is
-        /// saved as the question's picture when none is, so the student and marking pages place
-        /// the boxes on the same picture.
+        /// A plain white 800 by 600 PNG. The editor shows it until a photo is chosen.
         /// </summary>
         const string DefaultPictureBase64 = "iVBORw0KGgoAAAANSUhEUgAAAyAAAAJYAQAAAACyDb/dAAAA6ElEQVR42u3NMQEAAAwCIPuX1hbbAwVID0QikUgkEolEIpFIJBKJRCKRSCQSiUQikUgkEolEIpFIJBKJRCKRSCQSiUQikUgkEolEIpFIJBKJRCKRSCQSiUQikUgkEolEIpFIJBKJRCKRSCQSiUQikUgkEolEIpFIJBKJRCKRSCQSiUQikUgkEolEIpFIJBKJRCKRSCQSiUQikUgkEolEIpFIJBKJRCKRSCQSiUQikUgkEolEIpFIJBKJRCKRSCQSiUQikUgkEolEIpFIJBKJRCKRSCQSiUQikUgkEolEIpFIJBKJRCL5TQZi5oNIWL0OEAAAAABJRU5ErkJggg==";
 
@@ -216,14 +214,6 @@ namespace RallaTec.ViewModels.AssessmentQuestion
                     {
                         ExamQuestion.answerJson = GetTextBoxLayout?.Invoke();
 
-                        // Without a photo the default picture is sent, so every page that shows
-                        // the question has a picture to place the boxes on.
-                        if (!_hasPhoto)
-                        {
-                            ExamQuestion.backgroundImage = DefaultPictureBase64;
-                            ExamQuestion.backgroundImageType = ".png";
-                        }
-
                         if (_isNewQuestion)
                         {
                             await _businessCode.AddAssessmentQuestion(ExamQuestion);
@@ -398,7 +388,7 @@ namespace RallaTec.ViewModels.AssessmentQuestion
                 }
                 else if (action == remove)
                 {
-                    // The default picture takes the photo's place, on the server at the next save.
+                    // The default picture takes the photo's place; the next save removes the photo.
                     _hasPhoto = false;
                     ExamQuestion.backgroundImage = string.Empty;
                     ExamQuestion.backgroundImageType = string.Empty;

@@ -26,7 +26,7 @@ namespace RallaTec.ViewModels.Classes
     {
         #region - Variables
         /// <summary>
-        /// Stops the add action from running more than once; nothing in this class resets it.
+        /// Stops the add action from running more than once; Cancel and the page's appearing reset it.
         /// </summary>
         public int ClassAssessmentPageCount = 0;
 
@@ -95,8 +95,7 @@ namespace RallaTec.ViewModels.Classes
         /// </summary>
         public async void OnAddAssessMent()
         {
-            // The counter is set before the action sheet is shown, so after Cancel the add action
-            // stays disabled.
+            // The counter is set before the action sheet is shown and cleared again on Cancel.
             if (ClassAssessmentPageCount == 0)
             {
                 ClassAssessmentPageCount += 1;
@@ -108,12 +107,17 @@ namespace RallaTec.ViewModels.Classes
                 // the same as the options passed in.
                 if (result == type1)
                 {
-                    // The PDF path does not pass the class, unlike the create-my-own path.
+                    // The PDF page starts on the class held in Constants.getAllClasses.
+                    Constants.getAllClasses = ClassDetail;
                     await Navigation.PushAsync(new AddNewAssessmentPage(null));
                 }
                 else if (result == type2)
                 {
                     await Navigation.PushAsync(new CreateMyExamPage(ClassDetail));
+                }
+                else
+                {
+                    ClassAssessmentPageCount = 0;
                 }
             }
         }

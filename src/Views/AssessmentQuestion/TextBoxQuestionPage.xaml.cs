@@ -30,8 +30,8 @@ namespace RallaTec.Views.AssessmentQuestion
         {
             InitializeComponent();
             PageContent = MyContent;
-            ExamQuestion = examQuestion;
             TextBoxQuestionPageVM = new TextBoxQuestionPageVM(Navigation, assessmentDetail, examQuestion);
+            ExamQuestion = TextBoxQuestionPageVM.ExamQuestion;
             // The view model has no access to the editor control, so the page hands it these
             // delegates to read the layout and add labels.
             TextBoxQuestionPageVM.GetTextBoxLayout = GetTextBoxLayout;
