@@ -78,7 +78,8 @@ namespace RallaTec.Host
         static Element FindField(string field)
         {
             var element = Page.FindByName<Element>(field)
-                ?? Walk(Root).FirstOrDefault(e => e is InputView && (e as Entry)?.Placeholder == field || (e as Editor)?.Placeholder == field || (e as Picker)?.Title == field);
+                ?? Walk(Root).Where(e => e is InputView && (e as Entry)?.Placeholder == field || (e as Editor)?.Placeholder == field || (e as Picker)?.Title == field)
+                    .OrderBy(e => !string.IsNullOrEmpty((e as InputView)?.Text)).FirstOrDefault(); // an empty field (showing its placeholder) first
             if (element == null)
             {
                 // A field without a name or placeholder stands in the row after its label.
