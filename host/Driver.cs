@@ -66,7 +66,7 @@ namespace RallaTec.Host
         /// </summary>
         public static string Screen()
         {
-            return FormsPlatform.Invoke(() => string.Join(Environment.NewLine, Walk(Root).Where(e => !(e is VisualElement v) || v.IsVisible).Select(TextOf).Where(t => !string.IsNullOrWhiteSpace(t))));
+            return FormsPlatform.Invoke(() => string.Join(Environment.NewLine, Walk(Root).Where(e => Ancestors(e).OfType<VisualElement>().All(v => v.IsVisible)).Select(TextOf).Where(t => !string.IsNullOrWhiteSpace(t))));
         }
 
         public static Element Find(string text)
