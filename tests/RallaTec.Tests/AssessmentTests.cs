@@ -1,29 +1,17 @@
-using System;
 using System.Collections.ObjectModel;
-using System.IO;
-using System.Linq;
 using System.Net.Http;
-using Acr.UserDialogs;
-using GalaSoft.MvvmLight.Ioc;
 using Newtonsoft.Json;
 using Plugin.FilePicker;
 using Plugin.Media;
-using RallaTec.BusinessCode;
 using RallaTec.Common;
-using RallaTec.Helpers;
-using RallaTec.Host;
-using RallaTec.Models.Accounts;
-using RallaTec.Models.Assessment;
 using RallaTec.Models.AssessmentQuestion;
 using RallaTec.Models.Class;
 using RallaTec.Models.Student;
-using RallaTec.Platform;
 using RallaTec.ViewModels.AssessmentQuestion;
 using RallaTec.Views.Assesments;
 using RallaTec.Views.AssessmentQuestion;
 using RallaTec.Views.Classes;
 using Xamarin.Forms;
-using Xunit;
 
 namespace RallaTec.Tests
 {
@@ -34,24 +22,18 @@ namespace RallaTec.Tests
     {
         const string Plus = "\uf067", Back = "\uf104", Edit = "\uf303";
         const string McQuestion = "Please write your question here \nthen tap + icon to add choices";
-        static readonly byte[] PdfBytes = System.Text.Encoding.ASCII.GetBytes("%PDF-1.4\n%%EOF\n");
-        static readonly byte[] PngBytes = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8DwHwAFBQIAX8jx0gAAAABJRU5ErkJggg==");
-
-        static IBusinessCode Server => SimpleIoc.Default.GetInstance<IBusinessCode>();
-
-        ClassModel _class;
+        readonly ClassModel _class;
+        readonly GetStudentByClassId _student;
 
         public AssessmentTests()
         {
-            UserDialogs.Shown.Clear();
-            UserDialogs.ActionSheetAnswers.Clear();
-            UserDialogs.ConfirmAnswers.Clear();
+            (_class, _student) = AddClassWithStudent();
         }
 
         [Fact]
         public void ListShowsNameAndTypeAndAddWorksAgainAfterCancel()
         {
-            OpenClassAssessments(Pdf("Quiz A"), new AssessmentModel { name = "Own A", examType = AssessmentType.SelfCreated });
+            OpenClassAssessments(("Quiz A", AssessmentType.Pdf), ("Own A", AssessmentType.SelfCreated));
             Assert.IsType<ClassAssessmentPage>(Page);
             Assert.Contains("Quiz A\nPdf\nOwn A\nSelf Created", Driver.Screen().Replace("\r", ""));
             Driver.Tap(Plus);
@@ -77,9 +59,9 @@ namespace RallaTec.Tests
 
             Assert.IsType<ClassAssessmentPage>(Page);
             Driver.Find("Unit 1");
-            var mine = Server.GetAllStudentAssessmentApi(StudentId()).Result.data.Single();
+            var mine = Call(b => b.GetAllStudentAssessmentApi(_student.id)).data.Single();
             Assert.Equal(("Unit 1", StudentAssessmentStatus.New, 40), (mine.assessmentName, mine.assessmentStatus.Value, mine.totalMarks));
-            Assert.Equal(PdfBytes, Server.GetStudentAssessmentFile(mine.id).Result);
+            Assert.Equal(PdfBytes, Call(b => b.GetStudentAssessmentFile(mine.id)));
             Assert.Empty(FormsPlatform.Errors);
         }
 
@@ -109,7 +91,7 @@ namespace RallaTec.Tests
                 UserDialogs.Shown.Where(l => l.StartsWith("alert: ")).Select(l => l.Substring(7)));
             Assert.Equal("Please Select pdf file only", FormsPlatform.Alerts.Last().Message);
             Assert.IsType<AddNewAssessmentPage>(Page);
-            Assert.Empty(Server.GetAllAssessmentByClassIdApi(_class.id).Result.data);
+            Assert.Empty(Call(b => b.GetAllAssessmentByClassIdApi(_class.id)).data);
         }
 
         [Fact]
@@ -127,15 +109,15 @@ namespace RallaTec.Tests
             Driver.Tap("Tap to edit questions");
 
             Assert.IsType<ExamQuestionPage>(Page);
-            var stored = Server.GetAllAssessmentByClassIdApi(_class.id).Result.data.Single();
+            var stored = Call(b => b.GetAllAssessmentByClassIdApi(_class.id)).data.Single();
             Assert.Equal(("Own 2", AssessmentType.SelfCreated), (stored.name, stored.examType));
-            Assert.Equal("Own 2", Server.GetAllStudentAssessmentApi(StudentId()).Result.data.Single().assessmentName);
+            Assert.Equal("Own 2", Call(b => b.GetAllStudentAssessmentApi(_student.id)).data.Single().assessmentName);
         }
 
         [Fact]
         public void EditShowsStoredValuesAndKeepsTheFile()
         {
-            OpenClassAssessments(Pdf("Unit 2"));
+            OpenClassAssessments(("Unit 2", AssessmentType.Pdf));
             Driver.Tap("Unit 2");
             Assert.IsType<AssessmentDetailPage>(Page);
             Assert.Contains("Name\nUnit 2\nClass\n" + _class.name + "\nType\nPdf\nTotal marks\n50\nQuestions", Driver.Screen().Replace("\r", ""));
@@ -147,14 +129,14 @@ namespace RallaTec.Tests
             Assert.IsType<AssessmentDetailPage>(Page);
             WaitUntil(() => Driver.Screen().Contains("Unit 2b"));
             Assert.Contains("Unit 2b\nClass\n" + _class.name + "\nType\nPdf\nTotal marks\n60", Driver.Screen().Replace("\r", ""));
-            var mine = Server.GetAllStudentAssessmentApi(StudentId()).Result.data.Single();
-            Assert.Equal(PdfBytes, Server.GetStudentAssessmentFile(mine.id).Result);
+            var mine = Call(b => b.GetAllStudentAssessmentApi(_student.id)).data.Single();
+            Assert.Equal(PdfBytes, Call(b => b.GetStudentAssessmentFile(mine.id)));
         }
 
         [Fact]
         public void DeleteFromDetailAfterConfirmAndBySwipe()
         {
-            OpenClassAssessments(Pdf("Unit 3"), Pdf("Unit 4"));
+            OpenClassAssessments(("Unit 3", AssessmentType.Pdf), ("Unit 4", AssessmentType.Pdf));
             Driver.Tap("Unit 3");
             Driver.Tap("Delete");
             Assert.IsType<AssessmentDetailPage>(Page);
@@ -164,8 +146,8 @@ namespace RallaTec.Tests
             Driver.Swipe("Unit 4");
 
             Assert.DoesNotContain("Unit", Driver.Screen().Replace("Exams for", ""));
-            Assert.Empty(Server.GetAllAssessmentByClassIdApi(_class.id).Result.data);
-            Assert.Empty(Server.GetAllStudentAssessmentApi(StudentId()).Result.data);
+            Assert.Empty(Call(b => b.GetAllAssessmentByClassIdApi(_class.id)).data);
+            Assert.Empty(Call(b => b.GetAllStudentAssessmentApi(_student.id)).data);
         }
 
         [Fact]
@@ -189,7 +171,7 @@ namespace RallaTec.Tests
             Driver.Type(McQuestion, "Capital city of France?");
             Options("Save");
 
-            var question = Server.GetAllAssessmentQuestionApi(exam).Result.data.Single();
+            var question = Call(b => b.GetAllAssessmentQuestionApi(exam)).data.Single();
             Assert.Equal(("Capital city of France?", "[{\"text\":\"Paris\",\"value\":true},{\"text\":\"Rome\",\"value\":false}]", ".png"),
                 (question.question, question.answerJson, question.backgroundImageType));
             Assert.Equal(PngBytes, new HttpClient().GetByteArrayAsync(BaseUri + question.backgroundImageUrl).Result);
@@ -222,7 +204,7 @@ namespace RallaTec.Tests
             Assert.Equal(new[] { "Question is blank: Please enter your question", "Choices: Please add choices", "Please provide a value: A choice cannot be blank",
                 "Please indicate one correct choice only", "The following choices are duplicated, please correct.: Paris" },
                 UserDialogs.Shown.Where(l => l.StartsWith("alert: ")).Select(l => l.Substring(7)));
-            Assert.Empty(Server.GetAllAssessmentQuestionApi(exam).Result.data);
+            Assert.Empty(Call(b => b.GetAllAssessmentQuestionApi(exam)).data);
         }
 
         [Fact]
@@ -247,7 +229,7 @@ namespace RallaTec.Tests
             Driver.Tap(Back);
             Driver.Swipe("Q1. Old pairs");
 
-            var question = Server.GetAllAssessmentQuestionApi(exam).Result.data.Single();
+            var question = Call(b => b.GetAllAssessmentQuestionApi(exam)).data.Single();
             var pairs = JsonConvert.DeserializeObject<MatchBoxModel>(question.answerJson);
             Assert.Equal(("Match capitals", "France", "Paris", "Paris"), (question.question, pairs.Answers.Single().PartA.Text, pairs.Answers.Single().PartB.Text, pairs.RandomPartB.Single().Text));
             Driver.Tap("Q2. Match capitals");
@@ -269,7 +251,7 @@ namespace RallaTec.Tests
             Driver.Type("Please enter text", "Paris");
             Driver.Tap("OK");
             Options("Save");
-            var question = Server.GetAllAssessmentQuestionApi(exam).Result.data.Single();
+            var question = Call(b => b.GetAllAssessmentQuestionApi(exam)).data.Single();
             Assert.Equal(PngBytes, new HttpClient().GetByteArrayAsync(BaseUri + question.backgroundImageUrl).Result);
             Options("Remove Photo");
             Options("Save");
@@ -277,7 +259,7 @@ namespace RallaTec.Tests
             Driver.Tap("Q1. Label the map");
             Options(null);
 
-            question = Server.GetAllAssessmentQuestionApi(exam).Result.data.Single();
+            question = Call(b => b.GetAllAssessmentQuestionApi(exam)).data.Single();
             Assert.Null(question.backgroundImageUrl);
             Assert.Equal("Paris", JsonConvert.DeserializeObject<SfImageEditorModel>(question.answerJson).shapes.Single().Text);
             var reopened = FormsPlatform.Invoke(() => ((TextBoxQuestionPageVM)Page.BindingContext).GetTextBoxLayout());
@@ -288,21 +270,14 @@ namespace RallaTec.Tests
         }
 
         /// <summary>
-        /// Signs in, with a new class of one student and these assessments (added through the web
-        /// service), and opens the class's assessments.
+        /// Puts these assessments on the class (through the web service), signs in and opens the
+        /// class's assessments.
         /// </summary>
-        void OpenClassAssessments(params AssessmentModel[] assessments)
+        void OpenClassAssessments(params (string Name, string Type)[] assessments)
         {
-            var login = Server.LoginApi(new LoginRequestModel { email = TeacherEmail, password = TeacherPassword }).Result;
-            LocalStorage.GeneralAuthorizationToken = login.access_token;
-            _class = new ClassModel { id = Guid.NewGuid().ToString(), name = "Class " + Guid.NewGuid().ToString("N").Substring(0, 6), teacherId = login.teacherId, startDate = DateTime.Today };
-            Server.AddClassesApi(_class).Wait();
-            Server.AddStudentApi(new AddStudentRequestModel { name = "Ann", classId = _class.id }).Wait();
-            foreach (var assessment in assessments)
+            foreach (var (name, type) in assessments)
             {
-                assessment.id = Guid.NewGuid().ToString();
-                assessment.classId = _class.id;
-                Server.AddAssessmentApi(assessment).Wait();
+                AddAssessment(_class.id, name, type, 50);
             }
             SignInAsTeacher();
             Driver.Tap(_class.name);
@@ -314,16 +289,11 @@ namespace RallaTec.Tests
         /// </summary>
         string OpenQuestions(params ExamQuestion[] questions)
         {
-            var exam = new AssessmentModel { name = "Exam Q", examType = AssessmentType.SelfCreated };
-            OpenClassAssessments(exam);
-            foreach (var question in questions)
-            {
-                question.assessmentID = exam.id;
-                Server.AddAssessmentQuestion(question).Wait();
-            }
+            var exam = AddAssessment(_class.id, "Exam Q", AssessmentType.SelfCreated, 50, questions);
+            OpenClassAssessments();
             Driver.Tap("Exam Q");
             Driver.Tap("Questions");
-            return exam.id;
+            return exam;
         }
 
         static void Options(string choice)
@@ -333,17 +303,6 @@ namespace RallaTec.Tests
                 UserDialogs.ActionSheetAnswers.Enqueue(choice);
             }
             Driver.Tap("Options");
-        }
-
-        static AssessmentModel Pdf(string name) => new AssessmentModel { name = name, examType = AssessmentType.Pdf, totalMarks = 50, assessmentFile = Convert.ToBase64String(PdfBytes), assessmentFileName = "unit.pdf" };
-
-        string StudentId() => Server.GetStudentByClassIdApi(_class.id).Result.data.Single().id;
-
-        static string TempFile(string name, byte[] bytes)
-        {
-            var path = Path.Combine(FormsPlatform.DataFolder, name);
-            File.WriteAllBytes(path, bytes);
-            return path;
         }
     }
 }

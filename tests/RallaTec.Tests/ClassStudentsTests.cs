@@ -1,21 +1,10 @@
-using System;
 using System.IO;
-using System.Linq;
-using System.Threading.Tasks;
-using Acr.UserDialogs;
-using GalaSoft.MvvmLight.Ioc;
-using RallaTec.BusinessCode;
-using RallaTec.Helpers;
-using RallaTec.Host;
-using RallaTec.Models.Accounts;
 using RallaTec.Models.Assessment;
 using RallaTec.Models.Class;
 using RallaTec.Models.Student;
 using RallaTec.Models.StudentAssessment;
-using RallaTec.Platform;
 using RallaTec.Views.Classes;
 using RallaTec.Views.Students;
-using Xunit;
 
 namespace RallaTec.Tests
 {
@@ -28,27 +17,7 @@ namespace RallaTec.Tests
 
         readonly string _tag = Guid.NewGuid().ToString("N").Substring(0, 6);
 
-        static T Call<T>(Func<IBusinessCode, Task<T>> call) => FormsPlatform.Invoke(() => call(SimpleIoc.Default.GetInstance<IBusinessCode>())).GetAwaiter().GetResult();
-
         static GetStudentByClassId[] StudentsOf(ClassModel c) => Call(b => b.GetStudentByClassIdApi(c.id)).data.ToArray();
-
-        /// <summary>
-        /// A class on the server, put there before the teacher signs in.
-        /// </summary>
-        ClassModel ServerClass(string name)
-        {
-            var login = Call(b => b.LoginApi(new LoginRequestModel { email = TeacherEmail, password = TeacherPassword }));
-            FormsPlatform.Invoke(() => LocalStorage.GeneralAuthorizationToken = login.access_token);
-            var model = new ClassModel { id = Guid.NewGuid().ToString(), name = name + " " + _tag, startDate = DateTime.Today };
-            Call(b => b.AddClassesApi(model));
-            return Call(b => b.GetAllClassesApi()).data.Single(c => c.id == model.id);
-        }
-
-        GetStudentByClassId ServerStudent(ClassModel c, string name)
-        {
-            Call(b => b.AddStudentApi(new AddStudentRequestModel { name = name, classId = c.id, email = name.Replace(' ', '.') + "@school.test", address = "1 Road", password = "1234" }));
-            return StudentsOf(c).Single(s => s.name == name);
-        }
 
         void OpenStudents(ClassModel c)
         {
@@ -60,10 +29,10 @@ namespace RallaTec.Tests
         [Fact]
         public void ListShowsOnlyTheClassStudentsWithEmailAndPicture()
         {
-            var shown = ServerClass("Shown");
-            var other = ServerClass("Other");
-            ServerStudent(shown, "Amy " + _tag);
-            ServerStudent(other, "Ben " + _tag);
+            var shown = AddClass("Shown");
+            var other = AddClass("Other");
+            AddStudent(shown, "Amy " + _tag);
+            AddStudent(other, "Ben " + _tag);
             SignInAsTeacher();
 
             OpenStudents(shown);
@@ -78,7 +47,7 @@ namespace RallaTec.Tests
         [Fact]
         public void AddedStudentIsListedAndSignsInWithTheClassCode()
         {
-            var c = ServerClass("Joined");
+            var c = AddClass("Joined");
             SignInAsTeacher();
             OpenStudents(c);
 
@@ -97,16 +66,14 @@ namespace RallaTec.Tests
             Assert.Empty(FormsPlatform.Errors);
 
             HostSetup.Start(Path.Combine(Path.GetTempPath(), "rallatec-tests", Guid.NewGuid().ToString()), BaseUri);
-            Driver.Type("Please enter your name", "Cleo " + _tag);
-            Driver.Type("Class Code", c.code);
-            Driver.Tap("Login");
+            SignInAsStudent(c.code, "Cleo " + _tag);
             Assert.IsType<StudentMainPage>(Page);
         }
 
         [Fact]
         public void SubmitWithoutNameClassOrEmailAlertsAndAddsNothing()
         {
-            var c = ServerClass("Incomplete");
+            var c = AddClass("Incomplete");
             SignInAsTeacher();
             OpenStudents(c);
             Driver.Tap(Add);
@@ -128,8 +95,8 @@ namespace RallaTec.Tests
         [Fact]
         public void DetailShowsStudentAndAssessmentsAndEditIsSaved()
         {
-            var c = ServerClass("Detailed");
-            var student = ServerStudent(c, "Eve " + _tag);
+            var c = AddClass("Detailed");
+            var student = AddStudent(c, "Eve " + _tag);
             var assessment = new AssessmentModel { id = Guid.NewGuid().ToString(), name = "Quiz " + _tag, classId = c.id, examType = "Pdf", totalMarks = 10 };
             Call(b => b.AddAssessmentApi(assessment));
             var row = Call(b => b.GetAllStudentAssessmentApi(student.id)).data.Single();
@@ -141,7 +108,7 @@ namespace RallaTec.Tests
             Assert.IsType<StudentDetailPage>(Page);
             var detail = Driver.Screen();
             Assert.Contains(student.email, detail);
-            Assert.Contains("1 Road", detail);
+            Assert.Contains("1 Main St", detail);
             Assert.Contains(c.name + " - " + assessment.name, detail);
             Assert.Contains("7/10", detail);
 
@@ -166,9 +133,9 @@ namespace RallaTec.Tests
         [Fact]
         public void SwipeDeletesAndDetailDeletesOnlyOnYes()
         {
-            var c = ServerClass("Leaving");
-            var swiped = ServerStudent(c, "Fay " + _tag);
-            var confirmed = ServerStudent(c, "Gus " + _tag);
+            var c = AddClass("Leaving");
+            var swiped = AddStudent(c, "Fay " + _tag);
+            var confirmed = AddStudent(c, "Gus " + _tag);
             SignInAsTeacher();
             OpenStudents(c);
 

@@ -1,18 +1,7 @@
-using System;
-using System.Linq;
-using System.Threading.Tasks;
-using Acr.UserDialogs;
-using GalaSoft.MvvmLight.Ioc;
-using RallaTec.BusinessCode;
-using RallaTec.Helpers;
-using RallaTec.Host;
-using RallaTec.Models.Accounts;
 using RallaTec.Models.Class;
 using RallaTec.Models.Teacher;
-using RallaTec.Platform;
 using RallaTec.Views.Classes;
 using Xamarin.Forms;
-using Xunit;
 
 namespace RallaTec.Tests
 {
@@ -24,43 +13,16 @@ namespace RallaTec.Tests
         const string Add = "\uf067", Back = "\uf104", Edit = "\uf303";
 
         readonly string _tag = Guid.NewGuid().ToString("N").Substring(0, 6);
-        LoginResponseModel _login;
-
-        static T Call<T>(Func<IBusinessCode, Task<T>> call) => FormsPlatform.Invoke(() => call(SimpleIoc.Default.GetInstance<IBusinessCode>())).GetAwaiter().GetResult();
 
         static ClassModel OnServer(string id) => Call(b => b.GetAllClassesApi()).data.SingleOrDefault(c => c.id == id);
-
-        /// <summary>
-        /// The seeded teacher's sign-in on the web service, for putting things there before the app signs in.
-        /// </summary>
-        LoginResponseModel ServerLogin()
-        {
-            if (_login == null)
-            {
-                _login = Call(b => b.LoginApi(new LoginRequestModel { email = TeacherEmail, password = TeacherPassword }));
-                FormsPlatform.Invoke(() => LocalStorage.GeneralAuthorizationToken = _login.access_token);
-            }
-            return _login;
-        }
-
-        /// <summary>
-        /// A class put on the server before the teacher signs in, as the server then holds it.
-        /// </summary>
-        ClassModel ServerClass(string name, string teacherId)
-        {
-            ServerLogin();
-            var model = new ClassModel { id = Guid.NewGuid().ToString(), name = name + " " + _tag, teacherId = teacherId, startDate = new DateTime(2026, 2, 1) };
-            Call(b => b.AddClassesApi(model));
-            return OnServer(model.id);
-        }
 
         static string Row(ClassModel c) => c.name + " (" + c.code + ")";
 
         [Fact]
         public void ListShowsEachClassWithCodeAndTeacher()
         {
-            var taught = ServerClass("List taught", ServerLogin().teacherId);
-            var untaught = ServerClass("List untaught", null);
+            var taught = AddClass("List taught", taught: true);
+            var untaught = AddClass("List untaught");
             SignInAsTeacher();
 
             Assert.IsType<AllClassesPage>(Page);
@@ -114,7 +76,7 @@ namespace RallaTec.Tests
         [Fact]
         public void DetailShowsClassAndEditChangesNameAndTeacher()
         {
-            var shown = ServerClass("Edited", ServerLogin().teacherId);
+            var shown = AddClass("Edited", taught: true);
             var other = new TeacherModel { id = Guid.NewGuid().ToString(), name = "Other " + _tag, email = _tag + "@school.test" };
             Call(b => b.AddTeacherApi(other));
             SignInAsTeacher();
@@ -147,8 +109,8 @@ namespace RallaTec.Tests
         [Fact]
         public void SwipeDeletesAndDetailDeletesOnlyOnYes()
         {
-            var swiped = ServerClass("Swiped", null);
-            var kept = ServerClass("Confirmed", null);
+            var swiped = AddClass("Swiped");
+            var kept = AddClass("Confirmed");
             SignInAsTeacher();
 
             Driver.Swipe(Row(swiped));

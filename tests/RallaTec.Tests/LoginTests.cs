@@ -1,68 +1,19 @@
-using System;
-using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using System.Text;
-using Acr.UserDialogs;
-using GalaSoft.MvvmLight.Ioc;
 using Newtonsoft.Json.Linq;
-using RallaTec.BusinessCode;
-using RallaTec.Helpers;
-using RallaTec.Host;
+using RallaTec.Common;
 using RallaTec.Models.Accounts;
-using RallaTec.Models.Assessment;
-using RallaTec.Models.Class;
-using RallaTec.Models.Student;
-using RallaTec.Platform;
 using RallaTec.Views.Classes;
 using RallaTec.Views.Login;
 using RallaTec.Views.Settings;
 using RallaTec.Views.Students;
 using RallaTec.Views.Teachers;
 using Xamarin.Forms;
-using Xunit;
 
 namespace RallaTec.Tests
 {
     public class LoginTests : TestApp
     {
-        public LoginTests()
-        {
-            UserDialogs.Shown.Clear();
-            UserDialogs.ConfirmAnswers.Clear();
-        }
-
-        static IBusinessCode Business => SimpleIoc.Default.GetInstance<IBusinessCode>();
-
-        /// <summary>
-        /// Through the server as the teacher: a class with one student (email login, password "1234"),
-        /// and a PDF assessment when asked. Returns the class code, the student's id and email.
-        /// </summary>
-        internal static (string Code, string StudentId, string Email) AddClassWithStudent(string name, bool withAssessment, string profilePic = null)
-        {
-            var teacher = Business.LoginApi(new LoginRequestModel { email = TeacherEmail, password = TeacherPassword }).Result;
-            LocalStorage.GeneralAuthorizationToken = teacher.access_token;
-            var classId = Guid.NewGuid().ToString();
-            Business.AddClassesApi(new ClassModel { id = classId, name = "Class of " + name, teacherId = teacher.teacherId, startDate = DateTime.Today }).Wait();
-            Business.AddStudentApi(new AddStudentRequestModel
-            {
-                name = name, classId = classId, email = classId + "@school.test", username = classId + "@school.test", password = "1234",
-                address = "1 Main St", dob = new DateTime(2015, 3, 4), joinDate = new DateTime(2025, 9, 1), profilePic = profilePic, isActive = true
-            }).Wait();
-            if (withAssessment)
-            {
-                Business.AddAssessmentApi(new AssessmentModel
-                {
-                    id = Guid.NewGuid().ToString(), name = "Maths of " + name, classId = classId, examType = "Pdf", totalMarks = 10,
-                    assessmentFile = Convert.ToBase64String(Encoding.ASCII.GetBytes("%PDF-1.4\n%%EOF\n")), assessmentFileName = "maths.pdf"
-                }).Wait();
-            }
-            var code = Business.GetAllClassesApi().Result.data.Single(c => c.id == classId).code;
-            var id = Business.GetStudentByClassIdApi(classId).Result.data.Single().id;
-            LocalStorage.GeneralAuthorizationToken = string.Empty;
-            return (code, id, classId + "@school.test");
-        }
-
         [Fact]
         public void TeacherSignsInAndSessionIsStored()
         {
@@ -99,15 +50,16 @@ namespace RallaTec.Tests
         [Fact]
         public void StudentSignsInWithNameAndCodeAndAssessmentOpens()
         {
-            var (code, studentId, _) = AddClassWithStudent("Ann Lee", withAssessment: true);
+            var (inClass, student) = AddClassWithStudent();
+            AddAssessment(inClass.id, "Maths of Ann Lee", AssessmentType.Pdf, 10);
             Driver.Type("Please enter your name", " ann lee ");
-            Driver.Type("Class Code", code.ToLowerInvariant());
+            Driver.Type("Class Code", inClass.code.ToLowerInvariant());
             Driver.Tap("Login");
 
             Assert.IsType<StudentAssessmentViewPage>(Page);
             Assert.Contains("Maths of Ann Lee", Driver.Screen());
             Assert.Equal("S", LocalStorage.GeneralUserRole);
-            Assert.Equal(studentId, LocalStorage.GeneralUserId);
+            Assert.Equal(student.id, LocalStorage.GeneralUserId);
             Driver.TapIcon("BackCommand");
             Assert.IsType<StudentMainPage>(Page);
             Assert.Empty(FormsPlatform.Errors);
@@ -131,18 +83,18 @@ namespace RallaTec.Tests
         [Fact]
         public void StudentSigningInOnLoginPageSendsStoredDeviceToken()
         {
-            var student = AddClassWithStudent("Ben Ray", withAssessment: false);
+            var (_, student) = AddClassWithStudent("Ben Ray");
             FormsPlatform.Invoke(() => LocalStorage.GeneralFirebaseToken = "device-token-7");
             Driver.Tap("Teacher login here");
-            Driver.Type("Username or email", student.Email);
+            Driver.Type("Username or email", student.email);
             Driver.Type("Password", "1234");
             Driver.Tap("Login");
             Assert.IsType<StudentMainPage>(Page);
 
             var client = new HttpClient();
-            var teacher = Business.LoginApi(new LoginRequestModel { email = TeacherEmail, password = TeacherPassword }).Result;
+            var teacher = Call(b => b.LoginApi(new LoginRequestModel { email = TeacherEmail, password = TeacherPassword }));
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", teacher.access_token);
-            var stored = JObject.Parse(client.GetStringAsync(BaseUri + "/Student/GetStudents").Result)["data"].Single(s => (string)s["id"] == student.StudentId);
+            var stored = JObject.Parse(client.GetStringAsync(BaseUri + "/Student/GetStudents").Result)["data"].Single(s => (string)s["id"] == student.id);
             Assert.Equal("device-token-7", (string)stored["studentDeviceToken"]);
             Assert.Empty(FormsPlatform.Errors);
         }

@@ -1,29 +1,33 @@
 using System.IO;
-using System.Linq;
-using Acr.UserDialogs;
 using Newtonsoft.Json;
 using RallaTec.Common;
 using RallaTec.CustomControls;
-using RallaTec.Host;
 using RallaTec.Models.AssessmentQuestion;
+using RallaTec.Models.Class;
+using RallaTec.Models.Student;
 using RallaTec.Models.StudentAssessment;
-using RallaTec.Platform;
 using RallaTec.Views.Assesments;
 using RallaTec.Views.Students;
 using RallaTec.Views.TeacherMarking;
 using Syncfusion.SfImageEditor.XForms;
 using Xamarin.Forms;
-using Xunit;
 
 namespace RallaTec.Tests
 {
     public class MarkingTests : TestApp
     {
+        readonly ClassModel _class;
+        readonly GetStudentByClassId _student;
+
+        public MarkingTests()
+        {
+            (_class, _student) = AddClassWithStudent();
+        }
+
         [Fact]
         public void TeacherMarksOwnExamQuestionByQuestion()
         {
-            var (_, studentId) = Seed.ClassWithStudent();
-            var examId = SubmittedOwnExam(studentId);
+            var examId = SubmittedOwnExam();
             OpenRow("Own Exam");
             Assert.IsType<MultipleChoicesQuestion>(Page);
             Driver.Tap("Back");
@@ -49,7 +53,7 @@ namespace RallaTec.Tests
             Driver.Tap("OK");
             Assert.IsType<StudentDetailPage>(Page);
             Driver.Find("5/6");
-            var row = Seed.Row(studentId, examId);
+            var row = StudentAssessmentRow(_student.id, examId);
             Assert.Equal(StudentAssessmentStatus.Marked, row.assessmentStatus);
             Assert.Equal("5", row.obtainedMarks);
             Assert.Empty(FormsPlatform.Errors);
@@ -58,8 +62,7 @@ namespace RallaTec.Tests
         [Fact]
         public void TeacherScoresSubmittedPdf()
         {
-            var (_, studentId) = Seed.ClassWithStudent();
-            var pdfId = SubmittedPdf(studentId);
+            var pdfId = SubmittedPdf();
             OpenRow("Pdf Quiz");
             Assert.IsType<AssessmentPage>(Page);
             Driver.TapIcon("f05a");
@@ -69,11 +72,11 @@ namespace RallaTec.Tests
             Driver.TapIcon("submiticon.png");
 
             Assert.IsType<AssessmentPage>(Page);
-            var row = Seed.Row(studentId, pdfId);
+            var row = StudentAssessmentRow(_student.id, pdfId);
             Assert.Equal(StudentAssessmentStatus.Marked, row.assessmentStatus);
             Assert.Equal("7", row.obtainedMarks);
             Assert.False(row.isScrorePending);
-            Assert.Equal(Seed.PdfBytes, Seed.Code.GetStudentAssessmentFile(row.id).Result);
+            Assert.Equal(PdfBytes, Call(b => b.GetStudentAssessmentFile(row.id)));
             Driver.TapIcon("f104");
             Driver.Find("7/10");
             Assert.Empty(FormsPlatform.Errors);
@@ -82,9 +85,8 @@ namespace RallaTec.Tests
         [Fact]
         public void BadScoreAndUnansweredExamAreRefusedWithAlerts()
         {
-            var (_, studentId) = Seed.ClassWithStudent();
-            var pdfId = SubmittedPdf(studentId);
-            Seed.Assessment("Own Exam", AssessmentType.SelfCreated);
+            var pdfId = SubmittedPdf();
+            AddAssessment(_class.id, "Own Exam", AssessmentType.SelfCreated, 6);
             OpenRow("Pdf Quiz");
             Driver.TapIcon("f05a");
             UserDialogs.Shown.Clear();
@@ -93,7 +95,7 @@ namespace RallaTec.Tests
             Driver.TapIcon("submiticon.png");
             Assert.Equal(new[] { "alert: Alert: Please enter score.", "alert: Alert: Please enter a valid score." }, UserDialogs.Shown);
             Assert.IsType<StudentAssessmentDetailPage>(Page);
-            Assert.Equal(StudentAssessmentStatus.Submitted, Seed.Row(studentId, pdfId).assessmentStatus);
+            Assert.Equal(StudentAssessmentStatus.Submitted, StudentAssessmentRow(_student.id, pdfId).assessmentStatus);
 
             Driver.TapIcon("f104");
             Driver.TapIcon("f104");
@@ -111,24 +113,24 @@ namespace RallaTec.Tests
             if (!(Page is StudentDetailPage))
             {
                 SignInAsTeacher();
-                Driver.Tap(Seed.ClassName);
+                Driver.Tap(_class.name);
                 Driver.Tap("Students");
-                Driver.Tap(Seed.Student);
+                Driver.Tap(_student.name);
             }
-            Driver.Tap(Seed.ClassName + " - " + assessment);
+            Driver.Tap(_class.name + " - " + assessment);
         }
 
         /// <summary>
         /// A PDF the student submitted 4 minutes away from the app, as StudentAssessmentPageVM sends it.
         /// </summary>
-        static string SubmittedPdf(string studentId)
+        string SubmittedPdf()
         {
-            var id = Seed.Assessment("Pdf Quiz", AssessmentType.Pdf);
-            var row = Seed.Row(studentId, id);
-            Seed.Code.UpdateStudentAssessmentApi(new UpdateStudentAssessmentRequestModel
+            var id = AddAssessment(_class.id, "Pdf Quiz", AssessmentType.Pdf, 10);
+            var row = StudentAssessmentRow(_student.id, id);
+            Call(b => b.UpdateStudentAssessmentApi(new UpdateStudentAssessmentRequestModel
             {
-                id = row.id, assessmentFile = System.Convert.ToBase64String(Seed.PdfBytes), assessmentStatus = 2, isScrorePending = true, timeAway = 4,
-            }).Wait();
+                id = row.id, assessmentFile = System.Convert.ToBase64String(PdfBytes), assessmentStatus = 2, isScrorePending = true, timeAway = 4,
+            }));
             return id;
         }
 
@@ -136,9 +138,9 @@ namespace RallaTec.Tests
         /// An own exam of a multiple-choice, a match-the-box and a text-box question with a picture,
         /// answered and submitted as the student pages send them.
         /// </summary>
-        static string SubmittedOwnExam(string studentId)
+        string SubmittedOwnExam()
         {
-            var id = Seed.Assessment("Own Exam", AssessmentType.SelfCreated);
+            var id = AddAssessment(_class.id, "Own Exam", AssessmentType.SelfCreated, 6);
             var choices = JsonConvert.SerializeObject(new[] { new { text = "Red", value = true }, new { text = "Blue", value = false } });
             var cat = new MatchBoxPart { Text = "Cat" };
             var dog = new MatchBoxPart { Text = "Dog" };
@@ -152,21 +154,21 @@ namespace RallaTec.Tests
             {
                 (QuestionType.MultipleChoices, choices, choices, (string)null, (string)null),
                 (QuestionType.MatchTheBoxes, JsonConvert.SerializeObject(key), JsonConvert.SerializeObject(pairs), null, null),
-                (QuestionType.TextBoxes, Text("text", "Heart"), Text("text", "heart"), Text("path", null), System.Convert.ToBase64String(Seed.PdfBytes)),
+                (QuestionType.TextBoxes, Text("text", "Heart"), Text("text", "heart"), Text("path", null), System.Convert.ToBase64String(PngBytes)),
             };
             foreach (var (type, answer, studentAnswer, drawing, picture) in questions)
             {
                 var question = new ExamQuestion { id = System.Guid.NewGuid().ToString(), assessmentID = id, questionType = type, question = type + "?", answerJson = answer, backgroundImage = picture, backgroundImageType = "png" };
-                Seed.Code.AddAssessmentQuestion(question).Wait();
-                Seed.Code.SubmitAnswer(new
+                Call(b => b.AddAssessmentQuestion(question));
+                Call(b => b.SubmitAnswer(new
                 {
-                    studentId, assessmentId = id, assessmentQuestionId = question.id, correctAnswer = answer, userAnswer = studentAnswer,
+                    studentId = _student.id, assessmentId = id, assessmentQuestionId = question.id, correctAnswer = answer, userAnswer = studentAnswer,
                     drawingAnswer = drawing, submissionDate = System.DateTimeOffset.Now, questionType = type, question = question.question, marks = 1, totalMarks = 2,
-                }).Wait();
+                }));
             }
-            var row = Seed.Row(studentId, id);
+            var row = StudentAssessmentRow(_student.id, id);
             row.assessmentStatus = StudentAssessmentStatus.Submitted;
-            Seed.Code.SubmitAssessment(row).Wait();
+            Call(b => b.SubmitAssessment(row));
             return id;
         }
     }

@@ -1,36 +1,23 @@
 using System.Collections.Generic;
-using System.IO;
-using System.Linq;
-using Acr.UserDialogs;
 using Plugin.Media;
-using RallaTec.Host;
-using RallaTec.Platform;
 using RallaTec.ViewModels.Profile;
 using RallaTec.Views.Profile;
 using RallaTec.Views.Students;
-using SkiaSharp;
 using Xamarin.Forms;
-using Xunit;
 
 namespace RallaTec.Tests
 {
     public class ProfileTests : TestApp
     {
-        public ProfileTests()
-        {
-            UserDialogs.Shown.Clear();
-            CrossMedia.Pictures.Clear();
-        }
-
         static IEnumerable<Element> All(Element element) => new[] { element }.Concat(element.LogicalChildren.SelectMany(All));
 
         static View Named(string styleId) => FormsPlatform.Invoke(() => All(Page).OfType<View>().First(v => v.StyleId == styleId));
 
-        void SignInAsStudent(string name, string profilePic = null)
+        void SignInByEmail(string name, string profilePic = null)
         {
-            var student = LoginTests.AddClassWithStudent(name, withAssessment: false, profilePic: profilePic);
+            var (_, student) = AddClassWithStudent(name, profilePic);
             Driver.Tap("Teacher login here");
-            Driver.Type("Username or email", student.Email);
+            Driver.Type("Username or email", student.email);
             Driver.Type("Password", "1234");
             Driver.Tap("Login");
         }
@@ -38,7 +25,7 @@ namespace RallaTec.Tests
         [Fact]
         public void StudentSeesProfileDetailsAndNewPhoto()
         {
-            SignInAsStudent("Cara Diaz", "cara.png");
+            SignInByEmail("Cara Diaz", "cara.png");
             Driver.TapIcon("MenuCommand");
             Driver.Tap("Profile");
             Assert.IsType<StudentProfile>(Page);
@@ -55,12 +42,7 @@ namespace RallaTec.Tests
             Driver.Tap("Cancel");
             Assert.False(Named("GrdGallery1").IsVisible);
 
-            var photo = Path.Combine(FormsPlatform.DataFolder, "photo.png");
-            using (var bitmap = new SKBitmap(40, 30))
-            using (var file = File.Create(photo))
-            {
-                bitmap.Encode(file, SKEncodedImageFormat.Png, 100);
-            }
+            var photo = TempFile("photo.png", PngBytes);
             CrossMedia.Pictures.Enqueue(photo);
             Driver.TapIcon("profilecameraicon.png");
             Driver.Tap("Select photo from library");
@@ -77,7 +59,7 @@ namespace RallaTec.Tests
         [Fact]
         public void NoCameraAndFailedProfileCallShowTheirAlerts()
         {
-            SignInAsStudent("Dan Eke");
+            SignInByEmail("Dan Eke");
             Driver.TapIcon("MenuCommand");
             Driver.Tap("Profile");
             Driver.TapIcon("profilecameraicon.png");

@@ -1,12 +1,7 @@
-using System;
-using System.Text;
-using RallaTec.Helpers;
-using RallaTec.Host;
 using RallaTec.Utilities;
 using RallaTec.Views.Classes;
 using RallaTec.Views.Login;
 using Xamarin.Forms;
-using Xunit;
 
 namespace RallaTec.Tests
 {
@@ -37,12 +32,6 @@ namespace RallaTec.Tests
             Assert.True(Utility.IsTokenAlive().Result);
             LocalStorage.GeneralAuthorizationToken = Jwt(DateTimeOffset.UtcNow.AddHours(1));
             Assert.False(Utility.IsTokenAlive().Result);
-        }
-
-        static string Jwt(DateTimeOffset expires)
-        {
-            string Part(string json) => Convert.ToBase64String(Encoding.UTF8.GetBytes(json)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
-            return Part("{\"alg\":\"HS256\"}") + "." + Part("{\"exp\":" + expires.ToUnixTimeSeconds() + "}") + ".c2ln";
         }
     }
 }

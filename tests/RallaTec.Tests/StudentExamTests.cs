@@ -1,41 +1,34 @@
-using System;
 using System.Collections.Generic;
-using System.Linq;
-using Acr.UserDialogs;
-using GalaSoft.MvvmLight.Ioc;
 using Newtonsoft.Json;
 using Plugin.Connectivity;
-using RallaTec.BusinessCode;
 using RallaTec.Common;
-using RallaTec.Helpers;
-using RallaTec.Host;
-using RallaTec.Models.Accounts;
-using RallaTec.Models.Assessment;
 using RallaTec.Models.AssessmentQuestion;
 using RallaTec.Models.Class;
 using RallaTec.Models.Student;
 using RallaTec.Models.StudentAssessment;
-using RallaTec.Platform;
 using RallaTec.Views.StudentAssessmentQuestion;
 using RallaTec.Views.Students;
-using SkiaSharp;
 using Syncfusion.SfImageEditor.XForms;
 using Xamarin.Forms;
-using Xunit;
 
 namespace RallaTec.Tests
 {
     public class StudentExamTests : TestApp
     {
-        static IBusinessCode Code => SimpleIoc.Default.GetInstance<IBusinessCode>();
+        readonly ClassModel _class;
+        readonly GetStudentByClassId _student;
+
+        public StudentExamTests()
+        {
+            (_class, _student) = AddClassWithStudent();
+        }
 
         [Fact]
         public void StudentOpensOwnExamFromHomeAnswersAndSubmits()
         {
-            var code = SeedClass(out var classId);
-            SeedExam(classId, "Empty quiz");
-            var quizId = SeedExam(classId, "Body quiz", MultipleChoice(), MatchBox(("Cat", "Meow")), TextBox("Heart"));
-            SignInAsStudent(code);
+            AddAssessment(_class.id, "Empty quiz", AssessmentType.SelfCreated, 5);
+            var quizId = AddAssessment(_class.id, "Body quiz", AssessmentType.SelfCreated, 5, MultipleChoice(), MatchBox(("Cat", "Meow")), TextBox("Heart"));
+            SignInAsStudent(_class.code);
 
             // The login opens the first new assessment, which has no questions: the home list stays.
             Assert.Contains("alert: No questions: This assessment has no questions yet", UserDialogs.Shown);
@@ -58,7 +51,7 @@ namespace RallaTec.Tests
             Driver.Tap("Next");
             Assert.Contains("You have reached the end of Body quiz. Tap Submit to send your answers.", Driver.Screen());
             Offline(() => Driver.Tap("Submit"));
-            Assert.Equal(StudentAssessmentStatus.New, Row(quizId).assessmentStatus);
+            Assert.Equal(StudentAssessmentStatus.New, StudentAssessmentRow(_student.id, quizId).assessmentStatus);
             Assert.Equal("True", LocalStorage.GeneralIsExamStarted);
             Driver.Tap("Submit");
             Driver.Tap("OK");
@@ -66,7 +59,7 @@ namespace RallaTec.Tests
             Assert.IsType<StudentMainPage>(Page);
             Assert.Contains("(submitted - pending score)", Driver.Screen());
             Assert.Equal("", LocalStorage.GeneralIsExamStarted);
-            Assert.Equal(StudentAssessmentStatus.Submitted, Row(quizId).assessmentStatus);
+            Assert.Equal(StudentAssessmentStatus.Submitted, StudentAssessmentRow(_student.id, quizId).assessmentStatus);
             Assert.Equal(new[] { 1, 0, 1 }, Answers(quizId).Select(a => a.Mark));
             Driver.Tap("Body quiz");
             Assert.Contains("alert: You have already submitted this assessment: Please wait for your teacher to mark", UserDialogs.Shown);
@@ -76,9 +69,8 @@ namespace RallaTec.Tests
         [Fact]
         public void MultipleChoiceScoresOnlyTheChosenOption()
         {
-            var code = SeedClass(out var classId);
-            var quizId = SeedExam(classId, "Choice quiz", MultipleChoice(), MultipleChoice());
-            SignInAsStudent(code);
+            var quizId = AddAssessment(_class.id, "Choice quiz", AssessmentType.SelfCreated, 5, MultipleChoice(), MultipleChoice());
+            SignInAsStudent(_class.code);
 
             Offline(() => Driver.Tap("Next"));
             Assert.IsType<StudentMultipleChoiceQuestion>(Page);
@@ -102,11 +94,10 @@ namespace RallaTec.Tests
         [Fact]
         public void MatchBoxScoresEachRightPairAndTheNextQuestionStartsWithoutPairs()
         {
-            var code = SeedClass(out var classId);
             var first = MatchBox(("Cat", "Meow"), ("Dog", "Woof"));
             var second = MatchBox(("Hen", "Cluck"), ("Cow", "Moo"));
-            var quizId = SeedExam(classId, "Match quiz", first, second);
-            SignInAsStudent(code);
+            var quizId = AddAssessment(_class.id, "Match quiz", AssessmentType.SelfCreated, 5, first, second);
+            SignInAsStudent(_class.code);
 
             Connect(first, "Cat", "Woof");
             Connect(first, "Dog", "Woof");
@@ -126,9 +117,8 @@ namespace RallaTec.Tests
         [Fact]
         public void TextBoxPlacesAnEntryPerTextAndScoresMatchingTexts()
         {
-            var code = SeedClass(out var classId);
-            var quizId = SeedExam(classId, "Label quiz", TextBox("Heart", "Lung"));
-            SignInAsStudent(code);
+            var quizId = AddAssessment(_class.id, "Label quiz", AssessmentType.SelfCreated, 5, TextBox("Heart", "Lung"));
+            SignInAsStudent(_class.code);
 
             var page = (StudentTextBoxQuestionPage)Page;
             var editor = FormsPlatform.Invoke(() => page.FindByName<SfImageEditor>("ImageEditor"));
@@ -153,38 +143,6 @@ namespace RallaTec.Tests
             Assert.Empty(FormsPlatform.Errors);
         }
 
-        static string SeedClass(out string classId)
-        {
-            var login = Code.LoginApi(new LoginRequestModel { email = TeacherEmail, password = TeacherPassword }).Result;
-            LocalStorage.GeneralAuthorizationToken = login.access_token;
-            var added = new ClassModel { id = Guid.NewGuid().ToString(), name = "Exam class", teacherId = login.teacherId, startDate = DateTime.Today };
-            Code.AddClassesApi(added).Wait();
-            Code.AddStudentApi(new AddStudentRequestModel { name = "Ann Lee", classId = added.id }).Wait();
-            classId = added.id;
-            return Code.GetAllClassesApi().Result.data.Single(c => c.id == added.id).code;
-        }
-
-        static string SeedExam(string classId, string name, params ExamQuestion[] questions)
-        {
-            var assessment = new AssessmentModel { id = Guid.NewGuid().ToString(), name = name, classId = classId, examType = AssessmentType.SelfCreated, totalMarks = 5 };
-            Code.AddAssessmentApi(assessment).Wait();
-            foreach (var question in questions)
-            {
-                question.assessmentID = assessment.id;
-                Code.AddAssessmentQuestion(question).Wait();
-            }
-            return assessment.id;
-        }
-
-        static void SignInAsStudent(string code)
-        {
-            LocalStorage.GeneralAuthorizationToken = string.Empty;
-            UserDialogs.Shown.Clear();
-            Driver.Type("Please enter your name", "Ann Lee");
-            Driver.Type("Class Code", code);
-            Driver.Tap("Login");
-        }
-
         static void Offline(Action action)
         {
             CrossConnectivity.Current.IsConnected = false;
@@ -199,10 +157,7 @@ namespace RallaTec.Tests
             Assert.Contains("alert: Alert: No Network Connection found, Please try again!", UserDialogs.Shown);
         }
 
-        static StudentAssessment Row(string assessmentId) =>
-            Code.GetAllStudentAssessmentApi(LocalStorage.GeneralStudentId).Result.data.Single(a => a.assesmentId == assessmentId);
-
-        static List<StudentAssessmentAnswer> Answers(string assessmentId) => Code.GetStudentAnswers(LocalStorage.GeneralStudentId, assessmentId).Result;
+        List<StudentAssessmentAnswer> Answers(string assessmentId) => Call(b => b.GetStudentAnswers(_student.id, assessmentId));
 
         static ExamQuestion MultipleChoice() => new ExamQuestion
         {
@@ -223,17 +178,14 @@ namespace RallaTec.Tests
         static ExamQuestion TextBox(params string[] texts)
         {
             var shapes = texts.Select((t, i) => new SfShape { Type = "text", Text = t, FontSize = 16, Opacity = 1, RatioFrame = new SfRect { x = 10 + 50 * i, y = 20 + 30 * i, width = 12, height = 6 } });
-            using (var bitmap = new SKBitmap(40, 30))
+            return new ExamQuestion
             {
-                return new ExamQuestion
-                {
-                    questionType = QuestionType.TextBoxes,
-                    question = "Label the organs",
-                    answerJson = JsonConvert.SerializeObject(new SfImageEditorModel { IsVisible = true, shapes = shapes.ToList() }),
-                    backgroundImage = Convert.ToBase64String(SKImage.FromBitmap(bitmap).Encode().ToArray()),
-                    backgroundImageType = ".png"
-                };
-            }
+                questionType = QuestionType.TextBoxes,
+                question = "Label the organs",
+                answerJson = JsonConvert.SerializeObject(new SfImageEditorModel { IsVisible = true, shapes = shapes.ToList() }),
+                backgroundImage = Convert.ToBase64String(PngBytes),
+                backgroundImageType = ".png"
+            };
         }
 
         // Taps the left box showing a, then the right box showing b, on the default 1000x800 canvas

@@ -1,22 +1,12 @@
-using System;
-using System.Linq;
-using Acr.UserDialogs;
-using GalaSoft.MvvmLight.Ioc;
-using RallaTec.BusinessCode;
-using RallaTec.Host;
 using RallaTec.Models.Class;
 using RallaTec.Models.Teacher;
-using RallaTec.Platform;
 using RallaTec.Views.Teachers;
-using Xunit;
 
 namespace RallaTec.Tests
 {
     public class TeachersTests : TestApp
     {
         const string Menu = "\uf0c9", Add = "\uf067", Edit = "\uf303";
-
-        IBusinessCode _businessCode => SimpleIoc.Default.GetInstance<IBusinessCode>();
 
         /// <summary>
         /// Signs in, puts a new class on the server, reloads the classes (they feed the class picker)
@@ -25,8 +15,7 @@ namespace RallaTec.Tests
         ClassModel SignInAndOpenTeachers()
         {
             SignInAsTeacher();
-            var added = new ClassModel { id = Guid.NewGuid().ToString(), name = "T" + Guid.NewGuid().ToString("N").Substring(0, 6), startDate = DateTime.Today };
-            _businessCode.AddClassesApi(added).Wait();
+            var added = AddClass("T");
             Driver.Tap(Menu);
             Driver.Tap("Classes");
             Driver.Tap(Menu);
@@ -36,13 +25,13 @@ namespace RallaTec.Tests
             return added;
         }
 
-        TeacherModel OnServer(string id) => _businessCode.GetTeachersApi().Result.data.SingleOrDefault(t => t.id == id);
+        TeacherModel OnServer(string id) => Call(b => b.GetTeachersApi()).data.SingleOrDefault(t => t.id == id);
 
         TeacherModel PutTeacher(ClassModel inClass)
         {
             var tag = Guid.NewGuid().ToString("N").Substring(0, 6);
             var teacher = new TeacherModel { id = Guid.NewGuid().ToString(), name = "Teacher " + tag, email = tag + "@school.com", classId = inClass.id, className = inClass.name, joinDate = new DateTime(2022, 1, 10), note = "Maths" };
-            _businessCode.AddTeacherApi(teacher).Wait();
+            Call(b => b.AddTeacherApi(teacher));
             return teacher;
         }
 
@@ -78,7 +67,7 @@ namespace RallaTec.Tests
 
             Assert.IsType<AllTeachersPage>(Page);
             Assert.Contains("Ann Added (ann.added@school.com)", Driver.Screen());
-            var saved = _businessCode.GetTeachersApi().Result.data.Single(t => t.email == "ann.added@school.com");
+            var saved = Call(b => b.GetTeachersApi()).data.Single(t => t.email == "ann.added@school.com");
             Assert.Equal(inClass.id, saved.classId);
             Assert.Equal(inClass.name, saved.className);
             Assert.Equal(new DateTime(2024, 3, 5), saved.joinDate?.Date);
@@ -124,7 +113,7 @@ namespace RallaTec.Tests
             var inClass = SignInAndOpenTeachers();
             var swiped = PutTeacher(inClass);
             var detailed = PutTeacher(inClass);
-            _businessCode.UpdateClassesApi(new ClassModel { id = inClass.id, teacherId = detailed.id }).Wait();
+            Call(b => b.UpdateClassesApi(new ClassModel { id = inClass.id, teacherId = detailed.id }));
             Driver.Tap(Menu);
             Driver.Tap("Teachers");
 
@@ -142,7 +131,7 @@ namespace RallaTec.Tests
             Assert.IsType<AllTeachersPage>(Page);
             Assert.DoesNotContain(detailed.name, Driver.Screen());
             Assert.Null(OnServer(detailed.id));
-            Assert.Null(_businessCode.GetAllClassesApi().Result.data.Single(c => c.id == inClass.id).teacherId);
+            Assert.Null(Call(b => b.GetAllClassesApi()).data.Single(c => c.id == inClass.id).teacherId);
             Assert.Empty(FormsPlatform.Errors);
         }
 
@@ -160,7 +149,7 @@ namespace RallaTec.Tests
             Assert.Equal(new[] { "alert: Please enter teacher name.", "alert: Please enter email address.", "alert: Please enter a valid email" },
                 UserDialogs.Shown.Where(line => line.StartsWith("alert")));
             Assert.IsType<AddNewTeacherPage>(Page);
-            Assert.DoesNotContain(_businessCode.GetTeachersApi().Result.data, t => t.name == "Bad Email");
+            Assert.DoesNotContain(Call(b => b.GetTeachersApi()).data, t => t.name == "Bad Email");
             Assert.Empty(FormsPlatform.Errors);
         }
     }
