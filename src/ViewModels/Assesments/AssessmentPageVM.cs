@@ -16,7 +16,7 @@ namespace RallaTec.ViewModels.Assesments
     /// View model for the teacher's view of a student's PDF assessment: loads the student's file
     /// and, after saving the teacher's changes, opens the score page with it.
     /// </summary>
-    public class AssessmentPageVM : BaseViewModel
+    public class AssessmentPageVM : PdfAssessmentVM
     {
         #region - Variables -
         /// <summary>
@@ -25,13 +25,9 @@ namespace RallaTec.ViewModels.Assesments
         /// </summary>
         public int AssessmentPageCount = 0;
         private string _TitleAssess;
-        private Stream _PdfDocumentStream;
-        private string _File;
         #endregion
 
         #region - Property -
-        public StudentAssessment AssessmentDetail { get; private set; }
-
         public ICommand DetailsCommand { get; private set; }
 
         /// <summary>
@@ -53,81 +49,17 @@ namespace RallaTec.ViewModels.Assesments
             }
         }
 
-        public Stream PdfDocumentStream
-        {
-            get { return _PdfDocumentStream; }
-            set
-            {
-                if (_PdfDocumentStream != value)
-                {
-                    _PdfDocumentStream = value;
-                    OnPropertyChanged("PdfDocumentStream");
-                }
-            }
-        }
-
-        /// <summary>
-        /// The saved document in base64, set by the page when the viewer saves.
-        /// </summary>
-        public string File
-        {
-            get { return _File; }
-            set
-            {
-                if (_File != value)
-                {
-                    _File = value;
-                    OnPropertyChanged("File");
-                }
-            }
-        }
         #endregion
 
         #region - Constructor -
-        public AssessmentPageVM(INavigation nav, StudentAssessment assessmentDetail) : base(nav)
+        public AssessmentPageVM(INavigation nav, StudentAssessment assessmentDetail) : base(nav, assessmentDetail)
         {
-            AssessmentDetail = assessmentDetail;
             TitleAssess = assessmentDetail.assessmentName;
             DetailsCommand = new Command(OnDetailsAsync);
         }
         #endregion
 
         #region - Methods -
-
-        /// <summary>
-        /// Fetches the student's file of this assessment. PdfDocumentStream is left as it was when
-        /// offline or on failure.
-        /// </summary>
-        public async Task GetAssessmentDetail()
-        {
-            try
-            {
-                UserDialogs.Instance.ShowLoading("Loading...", MaskType.Black);
-                if (CrossConnectivity.Current.IsConnected)
-                {
-                    if (_businessCode != null)
-                    {
-                        var bytes = await _businessCode.GetStudentAssessmentFile(AssessmentDetail.id);
-                        PdfDocumentStream = new MemoryStream(bytes);
-                    }
-                }
-                else
-                {
-                    UserDialogs.Instance.Loading().Hide();
-                    await UserDialogs.Instance.AlertAsync("No Network Connection found, Please try again!", "Alert", "Okay");
-                }
-            }
-            catch (Exception ex)
-            {
-                Crashes.TrackError(ex, new Dictionary<string, string> { { "Where", "perform getStudentAssessmentFile" } });
-                UserDialogs.Instance.Loading().Hide();
-                await UserDialogs.Instance.AlertAsync("Unable to load assessment", "Alert", "DISMISS");
-            }
-            finally
-            {
-                UserDialog.HideLoading();
-            }
-        }
 
         /// <summary>
         /// Saves the marked-up document first, so the score page sends the teacher's version.

@@ -16,17 +16,13 @@ namespace RallaTec.ViewModels.Students
     /// View model for a student's PDF assessment: loads the file for the viewer and sends the
     /// saved file back as submitted.
     /// </summary>
-    public class StudentAssessmentPageVM : BaseViewModel
+    public class StudentAssessmentPageVM : PdfAssessmentVM
     {
         #region - Variables -
         private string _TitleClass;
-        private Stream _PdfDocumentStream;
-        private string _File;
         #endregion
 
         #region - Property -
-        public StudentAssessment AssessmentDetail { get; private set; }
-
         public string TitleClass
         {
             get { return _TitleClass; }
@@ -40,43 +36,11 @@ namespace RallaTec.ViewModels.Students
             }
         }
 
-        /// <summary>
-        /// The document the viewer shows; replaced on every load.
-        /// </summary>
-        public Stream PdfDocumentStream
-        {
-            get { return _PdfDocumentStream; }
-            set
-            {
-                if (_PdfDocumentStream != value)
-                {
-                    _PdfDocumentStream = value;
-                    OnPropertyChanged("PdfDocumentStream");
-                }
-            }
-        }
-
-        /// <summary>
-        /// The saved document in base64, set by the page when the viewer saves; empty until then.
-        /// </summary>
-        public string File
-        {
-            get { return _File; }
-            set
-            {
-                if (_File != value)
-                {
-                    _File = value;
-                    OnPropertyChanged("File");
-                }
-            }
-        }
         #endregion
 
         #region - Constructor -
-        public StudentAssessmentPageVM(INavigation nav, StudentAssessment assessmentDetail) : base(nav)
+        public StudentAssessmentPageVM(INavigation nav, StudentAssessment assessmentDetail) : base(nav, assessmentDetail)
         {
-            AssessmentDetail = assessmentDetail;
             TitleClass = assessmentDetail.assessmentName;
         }
         #endregion
@@ -90,41 +54,6 @@ namespace RallaTec.ViewModels.Students
         {
             LocalStorage.GeneralIsAssesmentStarted = string.Empty;
             base.BackAction();
-        }
-
-        /// <summary>
-        /// Fetches the file of this student assessment: the student's own once submitted, else the
-        /// assessment's. PdfDocumentStream is left as it was when offline or on failure.
-        /// </summary>
-        public async Task GetAssessmentDetail()
-        {
-            try
-            {
-                UserDialogs.Instance.ShowLoading("Loading...", MaskType.Black);
-                if (CrossConnectivity.Current.IsConnected)
-                {
-                    if (_businessCode != null)
-                    {
-                        var bytes = await _businessCode.GetStudentAssessmentFile(AssessmentDetail.id);
-                        PdfDocumentStream = new MemoryStream(bytes);
-                    }
-                }
-                else
-                {
-                    UserDialogs.Instance.Loading().Hide();
-                    await UserDialogs.Instance.AlertAsync("No Network Connection found, Please try again!", "Alert", "Okay");
-                }
-            }
-            catch (Exception ex)
-            {
-                Crashes.TrackError(ex, new Dictionary<string, string> { { "Where", "perform getStudentAssessmentFile" } });
-                UserDialogs.Instance.Loading().Hide();
-                await UserDialogs.Instance.AlertAsync("Unable to load assessment", "Alert", "DISMISS");
-            }
-            finally
-            {
-                UserDialog.HideLoading();
-            }
         }
 
         /// <summary>
