@@ -82,12 +82,35 @@ namespace RallaTec.Host
                     .OrderBy(e => !string.IsNullOrEmpty((e as InputView)?.Text)).FirstOrDefault(); // an empty field (showing its placeholder) first
             if (element == null)
             {
-                // A field without a name or placeholder stands in the row after its label.
+                // A field without a name or placeholder stands in the row after its label; where
+                // that layout is a Grid of several fields, in the label's own Grid row, or it is the
+                // hidden date picker that a tap on that row opens (as the phone's date dialog).
                 var label = Find(field);
                 var row = label.Parent as Layout<View>;
-                element = Walk(row).FirstOrDefault(e => e is InputView || e is Picker || e is DatePicker || e is Switch);
+                if (row is Grid grid && Walk(grid).Count(IsField) > 1)
+                {
+                    var beside = grid.Children.Where(v => v != label && Grid.GetRow(v) == Grid.GetRow(label)).ToList();
+                    return beside.SelectMany(Walk).FirstOrDefault(IsField) ?? OpenedBy(beside.First(v => v.GestureRecognizers.Any()), grid);
+                }
+                element = Walk(row).FirstOrDefault(IsField);
             }
             return element ?? throw new InvalidOperationException("No field " + field);
+        }
+
+        static bool IsField(Element e) => e is InputView || e is Picker || e is DatePicker || e is Switch;
+
+        /// <summary>
+        /// The date picker of the layout that asks for focus when the view is tapped.
+        /// </summary>
+        static DatePicker OpenedBy(View view, Layout<View> layout)
+        {
+            DatePicker opened = null;
+            EventHandler<VisualElement.FocusRequestArgs> open = (sender, e) => opened = (DatePicker)sender;
+            var pickers = Walk(layout).OfType<DatePicker>().ToList();
+            pickers.ForEach(picker => picker.FocusChangeRequested += open);
+            Fire(view);
+            pickers.ForEach(picker => picker.FocusChangeRequested -= open);
+            return opened;
         }
 
         static void Run(Action action)

@@ -1,7 +1,8 @@
 // Stand-in for the phone platform: the page lifecycle a renderer plays. It works out which pages
 // are on screen (MainPage, or the top modal page; inside it a MasterDetailPage's Detail, and its
 // Master while IsPresented; a NavigationPage's top page), marks them IsPlatformEnabled, and sends
-// Disappearing to pages that left the screen and Appearing to pages that came on it. Like the
+// Disappearing to pages that left the screen and Appearing to pages that came on it; each page that
+// comes on screen is laid out at the phone's screen size (a menu at the full screen too). Like the
 // phone's platform it is the application's navigation root: it keeps the modal stack, drops it when
 // MainPage changes, and refuses PushAsync outside a NavigationPage.
 using System;
@@ -172,6 +173,13 @@ namespace RallaTec.Platform
             {
                 page.PropertyChanged += OnPropertyChanged;
                 page.IsPlatformEnabled = true;
+                var screen = new Rectangle(Point.Zero, Device.Info.ScaledScreenSize);
+                if (page is IFlyoutPageController flyout)
+                {
+                    flyout.FlyoutBounds = screen;
+                    flyout.DetailBounds = screen;
+                }
+                page.Layout(screen);
             }
             for (int i = gone.Count - 1; i >= 0; i--)
             {

@@ -16,7 +16,8 @@ namespace RallaTec.Server
     public static class ServerApp
     {
         static readonly HashSet<string> Anonymous =
-            ["/api/account/login", "/api/account/student-login", "/api/account/forgotpassword", "/api/assessment/questionbackgroundimage"];
+            ["/api/account/login", "/api/account/student-login", "/api/account/forgotpassword", "/api/assessment/questionbackgroundimage",
+                "/api/account/profilepicture"];
 
         /// <summary>Builds the server over a new store; start it with StartAsync or RunAsync.</summary>
         public static WebApplication Create(string[] args)
@@ -76,12 +77,31 @@ namespace RallaTec.Server
                 return Msg("Profile detail", store.Students.Find(id) is { } student ? store.Students.Out(student)
                     : store.Teachers.Out(store.Teachers.Need(id, "user")));
             });
-            OnPost("/Account/UpdateProfileDetail", (_, body) =>
+            // A base64 picture in profilePic is kept (beside the row's fields) and profilePic becomes
+            // the address that serves it; anything else there keeps the stored address.
+            OnPost("/Account/UpdateProfileDetail", (request, body) =>
             {
                 var id = Get(body, "id", "userId");
                 var table = store.Students.Find(id) != null ? store.Students : store.Teachers;
-                table.Merge(table.Need(id, "user"), body, "password", "classId");
+                var row = table.Merge(table.Need(id, "user"), body, "password", "classId", "profilePic");
+                var picture = Str(Get(body, "profilePic"));
+                if (!string.IsNullOrEmpty(picture) && Convert.TryFromBase64String(picture, new byte[picture.Length], out _))
+                {
+                    row["picture"] = picture;
+                    row["profilePic"] = $"{request.Scheme}://{request.Host}{request.PathBase}/api/Account/ProfilePicture?userId={Str(row["id"])}&t={DateTime.UtcNow.Ticks}";
+                }
                 return Msg("Profile updated");
+            });
+            OnGet("/Account/ProfilePicture", request =>
+            {
+                var id = Query(request, "userId");
+                var picture = Str((store.Students.Find(id) ?? store.Teachers.Find(id))?["picture"]);
+                if (string.IsNullOrEmpty(picture))
+                {
+                    throw new ApiError(404, "The user has no picture");
+                }
+                var bytes = Convert.FromBase64String(picture);
+                return Results.Bytes(bytes, bytes[0] == 0x89 ? "image/png" : "image/jpeg");
             });
             OnPost("/Account/ForgotPassword", (_, _) => Msg("If the address belongs to an account, a reset mail has been sent"));
 

@@ -56,6 +56,9 @@ namespace RallaTec.Tests
             Driver.Type("Student Name", "Cleo " + _tag);
             Driver.Type("Email", "cleo" + _tag + "@school.test");
             Driver.Type("Address", "3 Lane");
+            Driver.Type("Date Of Birth", "2012-05-17");
+            Driver.Type("Date joined", "2026-09-01");
+            Driver.Type("Note", "Likes art");
             Driver.Tap(Submit);
 
             Assert.IsType<ClassStudentPage>(Page);
@@ -63,6 +66,9 @@ namespace RallaTec.Tests
             var saved = StudentsOf(c).Single();
             Assert.Equal(c.name, saved.className);
             Assert.Equal("cleo" + _tag + "@school.test", saved.username);
+            Assert.Equal(new DateTime(2012, 5, 17), saved.dob);
+            Assert.Equal(new DateTime(2026, 9, 1), saved.joinDate);
+            Assert.Equal("Likes art", saved.note);
             Assert.Empty(FormsPlatform.Errors);
 
             HostSetup.Start(Path.Combine(Path.GetTempPath(), "rallatec-tests", Guid.NewGuid().ToString()), BaseUri);

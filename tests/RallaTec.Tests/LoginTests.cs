@@ -1,3 +1,4 @@
+using System.IO;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using Newtonsoft.Json.Linq;
@@ -80,23 +81,47 @@ namespace RallaTec.Tests
             Assert.Empty(FormsPlatform.Errors);
         }
 
+        /// <summary>
+        /// The student's row as the server holds it, device fields included.
+        /// </summary>
+        static JToken StudentOnServer(string id)
+        {
+            var client = new HttpClient();
+            var teacher = Call(b => b.LoginApi(new LoginRequestModel { email = TeacherEmail, password = TeacherPassword }));
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", teacher.access_token);
+            return JObject.Parse(client.GetStringAsync(BaseUri + "/Student/GetStudents").Result)["data"].Single(s => (string)s["id"] == id);
+        }
+
+        static string InstallToken => File.ReadAllText(Path.Combine(FormsPlatform.DataFolder, "pushtoken.txt"));
+
         [Fact]
-        public void StudentSigningInOnLoginPageSendsStoredDeviceToken()
+        public void StudentSigningInOnLoginPageSendsTheInstallsDeviceToken()
         {
             var (_, student) = AddClassWithStudent("Ben Ray");
-            FormsPlatform.Invoke(() => LocalStorage.GeneralFirebaseToken = "device-token-7");
             Driver.Tap("Teacher login here");
             Driver.Type("Username or email", student.email);
             Driver.Type("Password", "1234");
             Driver.Tap("Login");
             Assert.IsType<StudentMainPage>(Page);
 
-            var client = new HttpClient();
-            var teacher = Call(b => b.LoginApi(new LoginRequestModel { email = TeacherEmail, password = TeacherPassword }));
-            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", teacher.access_token);
-            var stored = JObject.Parse(client.GetStringAsync(BaseUri + "/Student/GetStudents").Result)["data"].Single(s => (string)s["id"] == student.id);
-            Assert.Equal("device-token-7", (string)stored["studentDeviceToken"]);
+            var stored = StudentOnServer(student.id);
+            Assert.NotEmpty(InstallToken);
+            Assert.Equal(InstallToken, (string)stored["studentDeviceToken"]);
+            Assert.Equal(FormsPlatform.RuntimePlatformName, (string)stored["studentDeviceType"]);
+            Assert.NotEmpty((string)stored["studentDeviceId"]);
             Assert.Empty(FormsPlatform.Errors);
+        }
+
+        [Fact]
+        public void StoredStudentSessionSendsTheDeviceTokenOnStart()
+        {
+            var (c, student) = AddClassWithStudent("Cal Ray");
+            SignInAsStudent(c.code, "Cal Ray");
+            Assert.Null((string)StudentOnServer(student.id)["studentDeviceToken"]);
+
+            HostSetup.Start(FormsPlatform.DataFolder, BaseUri);
+            Assert.IsType<StudentMainPage>(Page);
+            Assert.Equal(InstallToken, (string)StudentOnServer(student.id)["studentDeviceToken"]);
         }
 
         [Fact]
@@ -127,6 +152,8 @@ namespace RallaTec.Tests
             var menu = (MasterDetailPage)App.MainPage;
             Driver.TapIcon("MenuCommand");
             Assert.True(menu.IsPresented);
+            // The menu is laid out at the phone's width (360): two tiles a row beside 45 of margins.
+            Assert.Equal(157, ((Views.Menu.MenuPageVM)menu.Master.BindingContext).ItemHeight);
             Driver.TapIcon("CloseCommand");
             Assert.False(menu.IsPresented);
 

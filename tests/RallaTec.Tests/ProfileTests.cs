@@ -42,14 +42,23 @@ namespace RallaTec.Tests
             Driver.Tap("Cancel");
             Assert.False(Named("GrdGallery1").IsVisible);
 
+            string SavedPicture() => Call(b => b.GetProfileDetailApi(LocalStorage.GeneralUserId)).data.profilePic;
+            Driver.TapIcon("profilecameraicon.png");
+            Driver.Tap("Select photo from library");
+            Assert.Equal("cara.png", SavedPicture());
+
             var photo = TempFile("photo.png", PngBytes);
             CrossMedia.Pictures.Enqueue(photo);
-            Driver.TapIcon("profilecameraicon.png");
             Driver.Tap("Select photo from library");
             Assert.Equal(photo, ((FileImageSource)picture.Source).File);
             Assert.False(Named("GrdGallery1").IsVisible);
-            Assert.NotEmpty(((StudentProfileVM)Page.BindingContext).UserProfileBase64);
+            var sent = ((StudentProfileVM)Page.BindingContext).UserProfileBase64;
+            Assert.Equal(Convert.FromBase64String(sent), new System.Net.Http.HttpClient().GetByteArrayAsync(SavedPicture()).Result);
 
+            HostSetup.Start(FormsPlatform.DataFolder, BaseUri);
+            Driver.TapIcon("MenuCommand");
+            Driver.Tap("Profile");
+            Assert.Equal(SavedPicture(), ((UriImageSource)((Image)Named("imgUserProfile")).Source).Uri.ToString());
             Driver.TapIcon("MenuCommand");
             Driver.Tap("Home");
             Assert.IsType<StudentMainPage>(Page);

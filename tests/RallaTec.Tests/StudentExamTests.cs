@@ -122,10 +122,10 @@ namespace RallaTec.Tests
 
             var page = (StudentTextBoxQuestionPage)Page;
             var editor = FormsPlatform.Invoke(() => page.FindByName<SfImageEditor>("ImageEditor"));
-            // The stand-in platform lays nothing out: size the picture's layout, then the page, as a
-            // renderer's layout pass would.
+            // The stand-in platform lays out pages, not the views in them: size the picture's layout,
+            // then lay the page out again, as a renderer's layout pass would.
             FormsPlatform.Invoke(() => ((AbsoluteLayout)editor.Parent).Layout(new Rectangle(0, 40, 360, 540)));
-            FormsPlatform.Invoke(() => page.Layout(new Rectangle(0, 0, 360, 640)));
+            FormsPlatform.Invoke(page.ForceLayout);
             var entries = FormsPlatform.Invoke(() => ((AbsoluteLayout)editor.Parent).Children.OfType<Entry>().ToList());
             Assert.Equal(2, entries.Count);
             var bounds = editor.ActualImageRenderedBounds;

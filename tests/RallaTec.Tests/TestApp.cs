@@ -31,7 +31,7 @@ namespace RallaTec.Tests
     /// </summary>
     public abstract class TestApp
     {
-        public const string TeacherEmail = "teacher@rallatec.test";
+        public const string TeacherEmail = "teacher@example.com";
         public const string TeacherPassword = "teacher123";
 
         static readonly Lazy<string> Api = new Lazy<string>(() =>

@@ -293,6 +293,7 @@ namespace RallaTec.ViewModels.Profile
                     // Screens subscribed to "LoadImage" reload the picture only after the encoded
                     // copy is set.
                     MessagingCenter.Send<string>("", "LoadImage");
+                    await UpdateProfileDetail();
 
                     }
                 }
@@ -373,6 +374,7 @@ namespace RallaTec.ViewModels.Profile
 
                    
                     MessagingCenter.Send<string>("", "LoadImage");
+                    await UpdateProfileDetail();
                 }
             }
             catch (Exception ex)
@@ -423,6 +425,41 @@ namespace RallaTec.ViewModels.Profile
                     });
                 UserDialogs.Instance.Loading().Hide();
                 await UserDialogs.Instance.AlertAsync("Unable to get profile data", "Alert", "DISMISS");
+            }
+            finally
+            {
+                UserDialog.HideLoading();
+            }
+        }
+
+        /// <summary>
+        /// Sends the loaded profile with the new photo in profilePic
+        /// </summary>
+        public async Task UpdateProfileDetail()
+        {
+            try
+            {
+                UserDialogs.Instance.ShowLoading();
+                if (CrossConnectivity.Current.IsConnected)
+                {
+                    var request = JsonConvert.DeserializeObject<UpdateProfileDetailResponseModel>(JsonConvert.SerializeObject(GetProfileDetailData));
+                    request.profilePic = UserProfileBase64;
+                    await _businessCode.UpdateProfileDetailApi(request);
+                    UserDialog.HideLoading();
+                }
+                else
+                {
+                    UserDialogs.Instance.Loading().Hide();
+                    await UserDialogs.Instance.AlertAsync("No Network Connection found, Please try again", "Alert", "Okay");
+                }
+            }
+            catch (Exception ex)
+            {
+                Crashes.TrackError(ex, new Dictionary<string, string> {
+                         { "Where", "perform updateProfileDetail" }
+                    });
+                UserDialogs.Instance.Loading().Hide();
+                await UserDialogs.Instance.AlertAsync("Unable to update profile picture", "Alert", "DISMISS");
             }
             finally
             {
