@@ -37,5 +37,36 @@ namespace RallaTec.Models.StudentAssessment
         public string userId { get; set; }
         public int timeAway { get; set; }
         public int totalMarks { get; set; }
+
+        /// <summary>
+        /// The whole row, updated now by updatedBy, with the marks, file, status and time away given.
+        /// </summary>
+        public static UpdateStudentAssessmentRequestModel Copy(StudentAssessment row, string updatedBy, string obtainedMarks, bool isScrorePending, string assessmentFile, Common.StudentAssessmentStatus assessmentStatus, int timeAway)
+        {
+            return new UpdateStudentAssessmentRequestModel
+            {
+                id = row.id,
+                studentName = row.studentName,
+                studentId = row.studentId,
+                obtainedMarks = obtainedMarks,
+                isScrorePending = isScrorePending,
+                className = row.className,
+                classId = row.classId,
+                assessmentFile = assessmentFile,
+                assessmentFileName = row.assessmentFileName,
+                startDate = row.startDate,
+                endDate = row.endDate,
+                assesmentId = row.assesmentId,
+                assessmentName = row.assessmentName,
+                createdBy = row.createdBy,
+                createdDate = row.createdDate,
+                updatedBy = updatedBy,
+                updatedDate = DateTime.Now,
+                assessmentStatus = (int)assessmentStatus,
+                userId = row.userId,
+                timeAway = timeAway,
+                totalMarks = row.totalMarks,
+            };
+        }
     }
 }

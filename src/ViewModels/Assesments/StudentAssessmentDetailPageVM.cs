@@ -139,30 +139,7 @@ namespace RallaTec.ViewModels.Assesments
                 {
                     if (_businessCode != null)
                     {
-                        var request = new UpdateStudentAssessmentRequestModel
-                        {
-                            id = AssessmentDetail.id,
-                            studentName = AssessmentDetail.studentName,
-                            studentId = AssessmentDetail.studentId,
-                            obtainedMarks = Score.Trim(),
-                            isScrorePending = false,
-                            className = AssessmentDetail.className,
-                            classId = AssessmentDetail.classId,
-                            assessmentFile = AssessmentBase64,
-                            assessmentFileName = AssessmentDetail.assessmentFileName,
-                            startDate = AssessmentDetail.startDate,
-                            endDate = AssessmentDetail.endDate,
-                            assesmentId = AssessmentDetail.assesmentId,
-                            assessmentName = AssessmentDetail.assessmentName,
-                            createdBy = AssessmentDetail.createdBy,
-                            createdDate = AssessmentDetail.createdDate,
-                            updatedBy = LocalStorage.GeneralUserId,
-                            updatedDate = DateTime.Now,
-                            assessmentStatus = (int)StudentAssessmentStatus.Marked,
-                            userId = AssessmentDetail.userId,
-                            timeAway = AssessmentDetail.timeAway,
-                            totalMarks = AssessmentDetail.totalMarks,
-                        };
+                        var request = UpdateStudentAssessmentRequestModel.Copy(AssessmentDetail, LocalStorage.GeneralUserId, Score.Trim(), false, AssessmentBase64, StudentAssessmentStatus.Marked, AssessmentDetail.timeAway);
                         await _businessCode.UpdateStudentAssessmentApi(request);
 
                         UserDialog.HideLoading();

@@ -72,30 +72,7 @@ namespace RallaTec.ViewModels.Students
                         // The time away is kept in minutes as text; an unset value counts as none.
                         var timeAway = string.IsNullOrEmpty(LocalStorage.GeneralCurrentTimeAway) ? 0 : Convert.ToInt32(Convert.ToDouble(LocalStorage.GeneralCurrentTimeAway));
 
-                        var request = new UpdateStudentAssessmentRequestModel
-                        {
-                            id = AssessmentDetail.id,
-                            studentName = AssessmentDetail.studentName,
-                            studentId = AssessmentDetail.studentId,
-                            obtainedMarks = AssessmentDetail.obtainedMarks,
-                            isScrorePending = true,
-                            className = AssessmentDetail.className,
-                            classId = AssessmentDetail.classId,
-                            assessmentFile = File,
-                            assessmentFileName = AssessmentDetail.assessmentFileName,
-                            startDate = AssessmentDetail.startDate,
-                            endDate = AssessmentDetail.endDate,
-                            assesmentId = AssessmentDetail.assesmentId,
-                            assessmentName = AssessmentDetail.assessmentName,
-                            createdBy = AssessmentDetail.createdBy,
-                            createdDate = AssessmentDetail.createdDate,
-                            updatedBy = LocalStorage.GeneralUserId,
-                            updatedDate = DateTime.Now,
-                            assessmentStatus = (int)StudentAssessmentStatus.Submitted,
-                            userId = AssessmentDetail.userId,
-                            timeAway = timeAway,
-                            totalMarks = AssessmentDetail.totalMarks,
-                        };
+                        var request = UpdateStudentAssessmentRequestModel.Copy(AssessmentDetail, LocalStorage.GeneralUserId, AssessmentDetail.obtainedMarks, true, File, StudentAssessmentStatus.Submitted, timeAway);
                         await _businessCode.UpdateStudentAssessmentApi(request);
 
                         AssessmentDetail.assessmentStatus = StudentAssessmentStatus.Submitted;
