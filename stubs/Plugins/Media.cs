@@ -30,7 +30,7 @@ namespace Plugin.Media.Abstractions
         public int? MaxWidthHeight { get; set; }
     }
 
-    public class MediaFile
+    public class MediaFile : IDisposable
     {
         public MediaFile(string path)
         {
@@ -42,6 +42,13 @@ namespace Plugin.Media.Abstractions
         public Stream GetStream()
         {
             return File.OpenRead(Path);
+        }
+
+        /// <summary>
+        /// Holds nothing open here: each stream that GetStream gives is the caller's to dispose.
+        /// </summary>
+        public void Dispose()
+        {
         }
     }
 }

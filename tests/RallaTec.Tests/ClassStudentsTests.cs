@@ -1,4 +1,5 @@
 using System.IO;
+using RallaTec.Models.Accounts;
 using RallaTec.Models.Assessment;
 using RallaTec.Models.Class;
 using RallaTec.Models.Student;
@@ -69,6 +70,8 @@ namespace RallaTec.Tests
             Assert.Equal(new DateTime(2012, 5, 17), saved.dob);
             Assert.Equal(new DateTime(2026, 9, 1), saved.joinDate);
             Assert.Equal("Likes art", saved.note);
+            // No password that the code knows signs the new student in.
+            Assert.ThrowsAny<Exception>(() => Call(b => b.LoginApi(new LoginRequestModel { email = saved.email, password = "1234" })));
             Assert.Empty(FormsPlatform.Errors);
 
             HostSetup.Start(Path.Combine(Path.GetTempPath(), "rallatec-tests", Guid.NewGuid().ToString()), BaseUri);

@@ -63,6 +63,14 @@ namespace RallaTec.Tests
             Assert.Equal(new[] { 1, 0, 1 }, Answers(quizId).Select(a => a.Mark));
             Driver.Tap("Body quiz");
             Assert.Contains("alert: You have already submitted this assessment: Please wait for your teacher to mark", UserDialogs.Shown);
+
+            // A question load that is offline or fails opens nothing, not the last exam's questions.
+            Offline(() => Driver.Tap("Empty quiz"));
+            Assert.IsType<StudentMainPage>(Page);
+            FormsPlatform.Invoke(() => LocalStorage.GeneralAuthorizationToken = "not issued");
+            Driver.Tap("Empty quiz");
+            Assert.Equal("alert: Alert: Unable to get assessment questions", UserDialogs.Shown.Last());
+            Assert.Equal("", LocalStorage.GeneralIsExamStarted);
             Assert.Empty(FormsPlatform.Errors);
         }
 

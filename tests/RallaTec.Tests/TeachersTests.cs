@@ -56,7 +56,7 @@ namespace RallaTec.Tests
             Driver.Tap(Add);
             Assert.IsType<AddNewTeacherPage>(Page);
             Driver.Type("Teacher Name", "Ann Added");
-            Driver.Type("Email", "ann.added@school.com");
+            Driver.Type("Email", "ann.added@school.academy");
             Driver.Type("Class", inClass.name);
             Driver.Type("Date joined", "2024-03-05");
             Driver.Type("Note", "Art");
@@ -66,8 +66,8 @@ namespace RallaTec.Tests
             Driver.Tap("SAVE");
 
             Assert.IsType<AllTeachersPage>(Page);
-            Assert.Contains("Ann Added (ann.added@school.com)", Driver.Screen());
-            var saved = Call(b => b.GetTeachersApi()).data.Single(t => t.email == "ann.added@school.com");
+            Assert.Contains("Ann Added (ann.added@school.academy)", Driver.Screen());
+            var saved = Call(b => b.GetTeachersApi()).data.Single(t => t.email == "ann.added@school.academy");
             Assert.Equal(inClass.id, saved.classId);
             Assert.Equal(inClass.name, saved.className);
             Assert.Equal(new DateTime(2024, 3, 5), saved.joinDate?.Date);

@@ -236,7 +236,7 @@ namespace RallaTec.ViewModels.Assesments
                     {
                         FileName = fileData.FileName;
                         var path = fileData.FilePath;
-                        var stream = fileData.GetStream();
+                        using var stream = fileData.GetStream();
                         // The whole file is held in memory as Base64 and sent in the model. A file
                         // of 3 bytes becomes 4 characters, so the payload grows by about a third.
                         File = Convert.ToBase64String(fileData.DataArray);
@@ -354,22 +354,21 @@ namespace RallaTec.ViewModels.Assesments
                 {
                     if (_businessCode != null)
                     {
-                        // className is taken from the stored assessment, not from the current
-                        // selection, while classId comes from the current selection. The original
-                        // creator is also recorded as the updater.
+                        // Class id and name come from the current selection, and the signed-in
+                        // teacher is recorded as the updater.
                         var userObj = new AssessmentModel()
                         {
                             id = AssessmentDetail.id,
                             name = AssesmentName,
                             classId = ClassId,
-                            className = AssessmentDetail.className,
+                            className = ClassName,
                             totalMarks = TotalMarks,
                             assessmentFileName = FileName,
                             assessmentFile = File,
                             createdBy = AssessmentDetail.createdBy,
                             createdByTeacherId = AssessmentDetail.createdByTeacherId,
                             createdDate = AssessmentDetail.createdDate,
-                            updatedBy = AssessmentDetail.createdByTeacherId,
+                            updatedBy = LocalStorage.GeneralTeacherId,
                             updatedDate = DateTime.Now,
                             examType = AssessmentDetail.examType,
                         };

@@ -28,6 +28,7 @@ namespace RallaTec.ViewModels.AssessmentQuestion
         private ClassModel _SelectedClasses;
         private ObservableCollection<ClassModel> _GetAllClassesList;
         private string _Title = "Create My Exams";
+        private bool _isOpeningQuestions;
         #endregion
 
         #region - Constructor
@@ -127,10 +128,11 @@ namespace RallaTec.ViewModels.AssessmentQuestion
 
         private async void OnQuestionAsync(object obj)
         {
+            // Stops a second tap from starting another save while one is in progress.
+            if (_isOpeningQuestions) return;
+            _isOpeningQuestions = true;
             try
             {
-                // Stops a second tap from starting another save while one is in progress.
-                if (!System.Threading.Monitor.TryEnter(QuestionCommand)) return;
                 // Questions need a saved assessment, so the page opens only after Save succeeds.
                 if (!await Save()) return;
                 await Navigation.PushAsync(new ExamQuestionPage(Assessment));
@@ -142,9 +144,7 @@ namespace RallaTec.ViewModels.AssessmentQuestion
             }
             finally
             {
-                // This runs even when TryEnter failed, so a rejected second tap exits a lock it
-                // does not hold, which throws.
-                System.Threading.Monitor.Exit(QuestionCommand);
+                _isOpeningQuestions = false;
             }
         }
 
@@ -212,9 +212,12 @@ namespace RallaTec.ViewModels.AssessmentQuestion
         {
             try
             {
-                // Confirming only leaves the page; no server delete is called here.
+                // Confirming deletes the exam on the server once it has been saved there, then
+                // leaves the page.
                 if (await UserDialog.ConfirmAsync("Are you sure?", "Deleting this exam", "Yes", "Cancel"))
                 {
+                    if (IsUpdate)
+                        await _businessCode.DeleteAssessmentByIdApi(Assessment.id);
                     await Navigation.PopAsync();
                 }
             }

@@ -262,7 +262,7 @@ namespace RallaTec.ViewModels.AssessmentQuestion
                     {
                         UserDialogs.Instance.ShowLoading("Loading...");
                     }
-                    var file = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
+                    using var file = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
                     {
                         MaxWidthHeight = 1200,
                         PhotoSize = PhotoSize.MaxWidthHeight,
@@ -332,7 +332,7 @@ namespace RallaTec.ViewModels.AssessmentQuestion
                         UserDialogs.Instance.ShowLoading("Loading...");
                     }
 
-                    var file = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions
+                    using var file = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions
                     {
                         MaxWidthHeight = 1200,
                         PhotoSize = PhotoSize.MaxWidthHeight,

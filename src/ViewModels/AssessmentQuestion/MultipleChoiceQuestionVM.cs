@@ -248,12 +248,11 @@ namespace RallaTec.ViewModels.AssessmentQuestion
 
             var jsonresult = JsonConvert.SerializeObject(answers);
 
-            // After the first successful add, later saves from this screen send updates. The flag
-            // is cleared even if the add hit an error and showed an alert.
+            // After the first successful add, later saves from this screen send updates. An add
+            // that is offline or fails keeps the flag, so the next save adds again.
             if (_isNewQuestion)
             {
                 await AddAssessmentQuestionDetails(jsonresult);
-                _isNewQuestion = false;
             }
             else
             {
@@ -345,6 +344,7 @@ namespace RallaTec.ViewModels.AssessmentQuestion
                             backgroundImageType = ExamQuestion.backgroundImageType
                         };
                         await _businessCode.AddAssessmentQuestion(examQuestion);
+                        _isNewQuestion = false;
                     }
                 }
                 else
@@ -437,7 +437,7 @@ namespace RallaTec.ViewModels.AssessmentQuestion
                     }
                 }
 
-                var file = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
+                using var file = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
                 {
                     PhotoSize = PhotoSize.MaxWidthHeight,
                     MaxWidthHeight = 1200
@@ -470,7 +470,7 @@ namespace RallaTec.ViewModels.AssessmentQuestion
                     }
                 }
 
-                var file = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions
+                using var file = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions
                 {
                     PhotoSize = PhotoSize.MaxWidthHeight,
                     MaxWidthHeight = 1200

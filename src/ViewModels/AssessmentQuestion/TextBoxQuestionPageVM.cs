@@ -268,7 +268,7 @@ namespace RallaTec.ViewModels.AssessmentQuestion
                         return;
                     }
 
-                    var file = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
+                    using var file = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
                     {
                         MaxWidthHeight = 1200,
                         PhotoSize = PhotoSize.MaxWidthHeight,
@@ -311,7 +311,7 @@ namespace RallaTec.ViewModels.AssessmentQuestion
                     if (!CrossMedia.Current.IsPickPhotoSupported)
                         return;
 
-                    var file = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions
+                    using var file = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions
                     {
                         MaxWidthHeight = 1200,
                         PhotoSize = PhotoSize.MaxWidthHeight,

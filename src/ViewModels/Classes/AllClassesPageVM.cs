@@ -210,6 +210,7 @@ namespace RallaTec.ViewModels.Classes
                     {"id", classModel?.id},
                     {"name", classModel?.name}
                 });
+                await UserDialogs.Instance.AlertAsync("Unable to delete class", "Alert", "DISMISS");
             }
         }
         #endregion

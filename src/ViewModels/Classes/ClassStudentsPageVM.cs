@@ -161,6 +161,7 @@ namespace RallaTec.ViewModels.Classes
             catch (Exception ex)
             {
                 Crashes.TrackError(ex);
+                await UserDialogs.Instance.AlertAsync("Unable to delete student", "Alert", "DISMISS");
             }
         }
         #endregion

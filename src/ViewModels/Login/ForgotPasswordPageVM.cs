@@ -98,10 +98,10 @@ namespace RallaTec.ViewModels.Login
             }
             catch (Exception ex)
             {
-                // A failed request is only logged, and the user stays on this page with no
-                // message.
+                // A failed request is logged, and the user stays on this page and is told.
                 Crashes.TrackError(ex);
                 UserDialogs.Instance.Loading().Hide();
+                await UserDialogs.Instance.AlertAsync("Unable to send the reset email, Please try again!", "Alert", "DISMISS");
             }
             finally
             {

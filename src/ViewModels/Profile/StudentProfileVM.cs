@@ -269,7 +269,7 @@ namespace RallaTec.ViewModels.Profile
                         PhotoSize = PhotoSize.MaxWidthHeight,
                         MaxWidthHeight = 1200
                     };
-                    var file = await CrossMedia.Current.TakePhotoAsync(info);
+                    using var file = await CrossMedia.Current.TakePhotoAsync(info);
                     // A null file means the user closed the camera without taking a photo; the
                     // finally block still hides the loading overlay.
                     if (file == null)
@@ -353,7 +353,7 @@ namespace RallaTec.ViewModels.Profile
                         PhotoSize = PhotoSize.MaxWidthHeight
                     };
 
-                    var file = await CrossMedia.Current.PickPhotoAsync(info);
+                    using var file = await CrossMedia.Current.PickPhotoAsync(info);
 
                     // Null means the user left the gallery without choosing; the encoded photo
                     // stays empty.

@@ -35,6 +35,8 @@ namespace RallaTec.ViewModels.StudentAssessmentQuestion
 
             SetContent(Question.studentAnswerJson ?? Question.answerJson, Question.studentAnswerJson != null);
             GetStudentAnswer = ProvideStudentAnswer;
+            CameraCommand = new Command(OnCameraAsync);
+            GalleryCommand = new Command(OnGalleryAsync);
         }
 
         public Command CameraCommand { get; set; }
@@ -106,7 +108,7 @@ namespace RallaTec.ViewModels.StudentAssessmentQuestion
                     // MediaOpened is set before the camera opens and is never reset here.
                     MediaOpened = true;
 
-                    var file = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
+                    using var file = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
                     {
                         MaxWidthHeight = 1200,
                         PhotoSize = PhotoSize.MaxWidthHeight
@@ -123,8 +125,9 @@ namespace RallaTec.ViewModels.StudentAssessmentQuestion
                     Constants.TextBoxPic = file.Path;
                     FileInfo imgFile = new FileInfo(Constants.TextBoxPic);
                     using (var ms = new MemoryStream())
+                    using (var stream = file.GetStream())
                     {
-                        file.GetStream().CopyTo(ms);
+                        stream.CopyTo(ms);
                         var bytesRead = ms.ToArray();
                     }
                     UserDialog.HideLoading();
@@ -169,7 +172,7 @@ namespace RallaTec.ViewModels.StudentAssessmentQuestion
                     }
                     MediaOpened = true;
 
-                    var file = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions
+                    using var file = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions
                     {
                         MaxWidthHeight = 1200,
                         PhotoSize = PhotoSize.MaxWidthHeight
@@ -184,8 +187,9 @@ namespace RallaTec.ViewModels.StudentAssessmentQuestion
                     FileInfo imgFile = new FileInfo(stroags);
                     Constants.TextBoxPic = stroags;
                     using (var ms = new MemoryStream())
+                    using (var stream = file.GetStream())
                     {
-                        file.GetStream().CopyTo(ms);
+                        stream.CopyTo(ms);
                         var bytesRead = ms.ToArray();
                     }
                     MessagingCenter.Send<string>("", "LoadStudentTextBoxImage");

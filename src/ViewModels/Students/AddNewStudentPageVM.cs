@@ -366,7 +366,9 @@ namespace RallaTec.ViewModels.Students
                             userRole = "student",
                             username = this.Email,
                             createdBy = this.ClassDetail.teacherId,
-                            password = "1234"
+                            // Each account gets its own unguessable password; students sign
+                            // in with their name and class code.
+                            password = Guid.NewGuid().ToString("N")
                         };
 
                         await _businessCode.AddStudentApi(addRequest);

@@ -96,6 +96,8 @@ namespace RallaTec.ViewModels.Students
 
         public async Task GetAllAssessmentQuestionDetail(string assessmentId)
         {
+            // Cleared first, so a failed or offline load leaves no earlier assessment's questions.
+            AssessmentQuestions = null;
             try
             {
                 UserDialogs.Instance.ShowLoading();
@@ -111,6 +113,7 @@ namespace RallaTec.ViewModels.Students
                                  .Where(x => !string.IsNullOrEmpty(x.question) && !string.IsNullOrEmpty(x.questionType))
                                  .OrderBy(x => x.createdDate);
 
+                            questionCount = 0;
                             foreach (var item in filteredQuestions)
                             {
                                 questionCount++;
@@ -137,6 +140,7 @@ namespace RallaTec.ViewModels.Students
                 UserDialogs.Instance.HideLoading();
 
                 Crashes.TrackError(ex);
+                await UserDialogs.Instance.AlertAsync("Unable to get assessment questions", "Alert", "DISMISS");
             }
         }
 
@@ -157,14 +161,14 @@ namespace RallaTec.ViewModels.Students
                     if (studentAssessment.examType == AssessmentType.SelfCreated)
                     {
                         await GetAllAssessmentQuestionDetail(studentAssessment.assesmentId);
-                        if (AssessmentQuestions == null || AssessmentQuestions.Count == 0)
+                        // Null: the load failed or was offline, and has said so.
+                        if (AssessmentQuestions == null)
+                            return;
+                        if (AssessmentQuestions.Count == 0)
                         {
                             await UserDialog.AlertAsync("This assessment has no questions yet", "No questions");
                             return;
                         }
-
-                        LocalStorage.GeneralIsExamStarted = "True";
-                        LocalStorage.GeneralExamEndTime = studentAssessment.endDate.ToString();
 
                         var question = AssessmentQuestions[0];
                         ContentPage page = null;
@@ -180,6 +184,15 @@ namespace RallaTec.ViewModels.Students
                         {
                             page = new StudentTextBoxQuestionPage(AssessmentQuestions.ToList(), 0, studentAssessment);
                         }
+                        if (page == null)
+                        {
+                            await UserDialog.AlertAsync("This assessment's first question cannot be shown", "Unknown question");
+                            return;
+                        }
+
+                        // The exam counts as started only once its first page is ready.
+                        LocalStorage.GeneralIsExamStarted = "True";
+                        LocalStorage.GeneralExamEndTime = studentAssessment.endDate.ToString();
 
                         NavigationPage navigationPage = new NavigationPage(page);
                         NavigationPage.SetHasNavigationBar(navigationPage, false);

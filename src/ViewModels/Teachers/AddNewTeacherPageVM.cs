@@ -108,7 +108,7 @@ namespace RallaTec.ViewModels.Teachers
                 return false;
             }
 
-            var regex = new Regex("^([\\w\\.\\-]+)@([\\w\\-]+)((\\.(\\w){2,3})+)$");
+            var regex = new Regex("^([\\w\\.\\-]+)@([\\w\\-]+)((\\.(\\w){2,})+)$");
             var isMatch = regex.Match(Teacher.email);
             if (!isMatch.Success)
             {
