@@ -88,9 +88,8 @@ namespace RallaTec.BusinessCode
 
         public async Task<ForgotPasswordResponseModel> ForgotPasswordApi(ForgotPasswordRequestModel request, string emailId)
         {
-            // The email goes into the query string unescaped, so characters such as "+" or "&"
-            // change what the server receives.
-            var URL = string.Format("{0}/Account/ForgotPassword?emailId=" + emailId, WebServiceDetails.BaseUri);
+            // The email is escaped, so characters such as "+" or "&" reach the server unchanged.
+            var URL = string.Format("{0}/Account/ForgotPassword?emailId=" + Uri.EscapeDataString(emailId), WebServiceDetails.BaseUri);
             Dictionary<string, string> headers = new Dictionary<string, string>();
             headers.Add("Authorization", "Bearer " + LocalStorage.GeneralAuthorizationToken);
             var response = await _apiProvider.PostAsync<ForgotPasswordResponseModel, ForgotPasswordRequestModel>(URL, request, headers);

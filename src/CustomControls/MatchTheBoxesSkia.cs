@@ -38,13 +38,17 @@ namespace RallaTec.CustomControls
          BindableProperty.Create(nameof(CornerRadius), typeof(int), typeof(MatchTheBoxesSkia), 15, BindingMode.OneWay);
 
         /// <summary>
-        /// The default instance is shared by every control that never sets the property.
+        /// The default instance is shared by every control that never sets the property. A binding
+        /// or markup sets the value without the setter, so a change runs the setter from here, and
+        /// a null keeps the list already set.
         /// </summary>
         public static readonly BindableProperty ListAProperty =
-          BindableProperty.Create(nameof(ListA), typeof(IList<object>), typeof(MatchTheBoxesSkia), new List<object>(), BindingMode.OneWay);
+          BindableProperty.Create(nameof(ListA), typeof(IList<object>), typeof(MatchTheBoxesSkia), new List<object>(), BindingMode.OneWay,
+              coerceValue: (b, v) => v ?? ((MatchTheBoxesSkia)b).ListA, propertyChanged: (b, o, n) => ((MatchTheBoxesSkia)b).ListA = (IList<object>)n);
 
         public static readonly BindableProperty ListBProperty =
-          BindableProperty.Create(nameof(ListB), typeof(IList<object>), typeof(MatchTheBoxesSkia), new List<object>(), BindingMode.OneWay);
+          BindableProperty.Create(nameof(ListB), typeof(IList<object>), typeof(MatchTheBoxesSkia), new List<object>(), BindingMode.OneWay,
+              coerceValue: (b, v) => v ?? ((MatchTheBoxesSkia)b).ListB, propertyChanged: (b, o, n) => ((MatchTheBoxesSkia)b).ListB = (IList<object>)n);
 
         public static readonly BindableProperty ConnectionsProperty =
          BindableProperty.Create(nameof(Connections), typeof(Dictionary<object, object>), typeof(MatchTheBoxesSkia), null, BindingMode.OneWay, defaultValueCreator: b => new Dictionary<object, object>());
@@ -258,15 +262,15 @@ namespace RallaTec.CustomControls
                             {
                                 var lid = connection.Key;
 
-                                // These compare object references, not values, so boxed numbers or
-                                // equal but separate strings will not match.
-                                if (lid == selectedLhs?.Key)
+                                // These compare by Equals, as the dictionary does, so equal but
+                                // separate items match.
+                                if (Equals(lid, selectedLhs?.Key))
                                 {
                                     removeKeys.Add(connection.Key);
                                     continue;
                                 }
 
-                                if (connection.Value == rhsId)
+                                if (Equals(connection.Value, rhsId))
                                 {
                                     removeKeys.Add(connection.Key);
                                     continue;
@@ -407,8 +411,7 @@ namespace RallaTec.CustomControls
 
         /// <summary>
         /// Breaks on newlines first, then wraps on single spaces. A word wider than maxWidth still
-        /// gets a line of its own. If the very first word is too wide, an empty line comes before
-        /// it.
+        /// gets a line of its own.
         /// </summary>
         static Line[] SplitLines(string text, SKPaint paint, float maxWidth)
         {
@@ -433,7 +436,7 @@ namespace RallaTec.CustomControls
                         var wordAndSpace = word + " ";
                         // Only the word's width is checked here, not its trailing space, so the
                         // last word on a line may reach the edge.
-                        if (currentWidth + wordWidth > maxWidth)
+                        if (currentWidth + wordWidth > maxWidth && current.Length > 0)
                         {
                             lines.Add(new Line
                             {

@@ -222,12 +222,15 @@ namespace RallaTec.CustomControls
         }
 
         /// <summary>
-        /// Clears the cells but leaves the row definitions and the item-to-box maps in place, so
-        /// the method is meant to run once per view.
+        /// Clears the cells, the row definitions and the item-to-box maps, so each call builds the
+        /// boxes afresh.
         /// </summary>
         private void DrawBoxes()
         {
             _grid.Children.Clear();
+            _grid.RowDefinitions.Clear();
+            _listADic.Clear();
+            _listBDic.Clear();
 
             double height = 100;
             // Spacing is 20% of the width, at least 50. Before the first allocation _width is -1,

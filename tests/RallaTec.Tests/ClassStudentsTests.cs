@@ -123,11 +123,14 @@ namespace RallaTec.Tests
             Assert.Contains(student.email, Driver.Screen());
             Driver.Type("Student Name", "Eva " + _tag);
             Driver.Type("Address", "9 Hill");
+            // Today is what the join-date picker shows before it is opened.
+            Driver.Type("Date joined", DateTime.Today.ToString("yyyy-MM-dd"));
             Driver.Tap(Submit);
 
             var saved = StudentsOf(c).Single();
             Assert.Equal("Eva " + _tag, saved.name);
             Assert.Equal("9 Hill", saved.address);
+            Assert.Equal(DateTime.Today, saved.joinDate);
             Assert.Equal(c.name, saved.className);
             Assert.IsType<AllClassesPage>(Page);
             OpenStudents(c);

@@ -1,6 +1,8 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using RallaTec.Common;
 using RallaTec.Models.Accounts;
@@ -143,6 +145,27 @@ namespace RallaTec.Tests
             Driver.Tap("Forgot password?");
             Assert.IsType<ForgotPasswordPage>(Page);
             Assert.Empty(FormsPlatform.Errors);
+
+            // An address with a plus sign reaches the server as typed.
+            var sent = new SentUrl();
+            new BusinessCode.BuisnessCode(sent).ForgotPasswordApi(new ForgotPasswordRequestModel(), "ann+1@school.test").Wait();
+            Assert.Equal("ann+1@school.test", System.Web.HttpUtility.ParseQueryString(new Uri(sent.Url).Query)["emailId"]);
+        }
+
+        /// <summary>
+        /// Keeps the address of the last call instead of sending it.
+        /// </summary>
+        class SentUrl : Providers.IApiProvider
+        {
+            public string Url;
+
+            public Task<T> GetAsync<T>(string url, Dictionary<string, string> headers = null) => Task.FromResult(default(T));
+
+            public Task<T> PostAsync<T, TR>(string url, TR body, Dictionary<string, string> headers = null)
+            {
+                Url = url;
+                return Task.FromResult(default(T));
+            }
         }
 
         [Fact]

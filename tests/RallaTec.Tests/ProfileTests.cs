@@ -71,6 +71,7 @@ namespace RallaTec.Tests
             SignInByEmail("Dan Eke");
             Driver.TapIcon("MenuCommand");
             Driver.Tap("Profile");
+            var first = FormsPlatform.Invoke(() => new WeakReference(Page));
             Driver.TapIcon("profilecameraicon.png");
             Driver.Tap("Take Photo");
             Assert.Contains("alert: No camera avaialble.", UserDialogs.Shown);
@@ -80,6 +81,11 @@ namespace RallaTec.Tests
             Driver.Tap("Profile");
             Assert.Equal("alert: Alert: Unable to get profile data", UserDialogs.Shown.Last());
             Assert.Empty(FormsPlatform.Errors);
+            // The profile page left for the second one is freed.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            GC.Collect();
+            Assert.False(first.IsAlive);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel;
 using Newtonsoft.Json;
 using Plugin.Connectivity;
 using RallaTec.Common;
@@ -64,6 +65,13 @@ namespace RallaTec.Tests
             Driver.Tap("Body quiz");
             Assert.Contains("alert: You have already submitted this assessment: Please wait for your teacher to mark", UserDialogs.Shown);
             Assert.Empty(FormsPlatform.Errors);
+
+            // The home page has shown twice; an update message reloads its list once.
+            var reloads = 0;
+            ((INotifyPropertyChanged)((StudentMainPage)Page).ViewModel).PropertyChanged += (s, e) => reloads += e.PropertyName == "GetAllStudentAssessmentList" ? 1 : 0;
+            FormsPlatform.Invoke(() => MessagingCenter.Send("", "UpdateAssessmentStudentList"));
+            FormsPlatform.WaitIdle();
+            Assert.Equal(1, reloads);
         }
 
         [Fact]

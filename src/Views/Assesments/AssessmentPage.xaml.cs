@@ -63,7 +63,8 @@ namespace RallaTec.Views.Assesments
                 // File reflects what Save wrote.
                 var fileStream = DependencyService.Get<ISave>().GetFileStream();
                 byte[] buffer;
-                // Copies the input stream into a byte array.
+                // Copies the input stream into a byte array, then closes it.
+                using (fileStream)
                 using (var memoryStream = new System.IO.MemoryStream())
                 {
                     fileStream.CopyTo(memoryStream);

@@ -42,9 +42,10 @@ namespace RallaTec.Views.Profile
             StudentProfileVM = new StudentProfileVM(this.Navigation);
 
             this.BindingContext = StudentProfileVM;
-            // Any "LoadImage" message sent with a string sender closes the photo panel; this page
-            // never unsubscribes, so the handler stays registered after the page is gone.
-            MessagingCenter.Subscribe<string>("", "LoadImage", (sender) =>
+            // Any "LoadImage" message sent with a string sender closes the photo panel. The page
+            // itself is the subscriber, which MessagingCenter holds weakly, so a closed page can be
+            // freed and its handler goes with it.
+            MessagingCenter.Subscribe<string>(this, "LoadImage", (sender) =>
             {
                 // MessagingCenter may deliver on a background thread; the grids are UI elements
                 // and must be changed on the main thread.

@@ -46,13 +46,21 @@ namespace RallaTec.Views.Students
             AddNewStudentVM.JoinDate = DtPckjoin.Date.ToShortDateString();
             LblEndDate.TextColor = Common.Colors.AppBlackColor;
         }
+        /// <summary>
+        /// Each picker opens on the date already stored, if it reads as one, so confirming or
+        /// cancelling without a change keeps that date.
+        /// </summary>
         private void DOB_Tapped(object sender, EventArgs e)
         {
+            if (DateTime.TryParse(AddNewStudentVM.DOB, out DateTime dob))
+                DtPckDOB.Date = dob;
             DtPckDOB.Focus();
         }
 
         private void EndDate_Tapped(object sender, EventArgs e)
         {
+            if (DateTime.TryParse(AddNewStudentVM.JoinDate, out DateTime joined))
+                DtPckjoin.Date = joined;
             DtPckjoin.Focus();
         }
 

@@ -38,9 +38,9 @@ namespace RallaTec.Views.Students
 
                 await ViewModel.GetAllStudentAssessmentDetail();
 
-                // Subscribing runs on every appearance; a subscription from an earlier visit is
-                // never removed here, so refreshes depend on how MessagingCenter treats a repeat
-                // for this subscriber.
+                // Subscribing runs on every appearance, so the subscription from an earlier visit
+                // is removed first and one message reloads the list once.
+                MessagingCenter.Unsubscribe<String>(this, "UpdateAssessmentStudentList");
                 MessagingCenter.Subscribe<String>(this, "UpdateAssessmentStudentList", (sender) =>
                 {
                     // The list is rebound on the UI thread, since the message may be sent from a
