@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel;
 using Newtonsoft.Json;
 using Plugin.Connectivity;
 using RallaTec.Common;
@@ -72,6 +73,13 @@ namespace RallaTec.Tests
             Assert.Equal("alert: Alert: Unable to get assessment questions", UserDialogs.Shown.Last());
             Assert.Equal("", LocalStorage.GeneralIsExamStarted);
             Assert.Empty(FormsPlatform.Errors);
+
+            // The home page has shown twice; an update message reloads its list once.
+            var reloads = 0;
+            ((INotifyPropertyChanged)((StudentMainPage)Page).ViewModel).PropertyChanged += (s, e) => reloads += e.PropertyName == "GetAllStudentAssessmentList" ? 1 : 0;
+            FormsPlatform.Invoke(() => MessagingCenter.Send("", "UpdateAssessmentStudentList"));
+            FormsPlatform.WaitIdle();
+            Assert.Equal(1, reloads);
         }
 
         [Fact]
