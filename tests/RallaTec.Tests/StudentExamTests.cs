@@ -65,6 +65,13 @@ namespace RallaTec.Tests
             Driver.Tap("Body quiz");
             Assert.Contains("alert: You have already submitted this assessment: Please wait for your teacher to mark", UserDialogs.Shown);
 
+            // The home page has shown twice; an update message reloads its list once.
+            var reloads = 0;
+            ((INotifyPropertyChanged)((StudentMainPage)Page).ViewModel).PropertyChanged += (s, e) => reloads += e.PropertyName == "GetAllStudentAssessmentList" ? 1 : 0;
+            FormsPlatform.Invoke(() => MessagingCenter.Send("", "UpdateAssessmentStudentList"));
+            FormsPlatform.WaitIdle();
+            Assert.Equal(1, reloads);
+
             // A question load that is offline or fails opens nothing, not the last exam's questions.
             Offline(() => Driver.Tap("Empty quiz"));
             Assert.IsType<StudentMainPage>(Page);
@@ -73,13 +80,6 @@ namespace RallaTec.Tests
             Assert.Equal("alert: Alert: Unable to get assessment questions", UserDialogs.Shown.Last());
             Assert.Equal("", LocalStorage.GeneralIsExamStarted);
             Assert.Empty(FormsPlatform.Errors);
-
-            // The home page has shown twice; an update message reloads its list once.
-            var reloads = 0;
-            ((INotifyPropertyChanged)((StudentMainPage)Page).ViewModel).PropertyChanged += (s, e) => reloads += e.PropertyName == "GetAllStudentAssessmentList" ? 1 : 0;
-            FormsPlatform.Invoke(() => MessagingCenter.Send("", "UpdateAssessmentStudentList"));
-            FormsPlatform.WaitIdle();
-            Assert.Equal(1, reloads);
         }
 
         [Fact]
