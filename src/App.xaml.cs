@@ -225,12 +225,12 @@ namespace RallaTec
                 }
                 if (!string.IsNullOrEmpty(LocalStorage.GeneralAuthorizationToken))
                 {
-                    #region Check Is Token Alive
+                    #region Check Is Token Expired
 
-                    // When IsTokenAlive returns true, local records are cleared and the login page
+                    // When IsTokenExpired returns true, local records are cleared and the login page
                     // replaces the menu.
-                    var isAlive = await Utility.IsTokenAlive();
-                    if (isAlive)
+                    var isExpired = await Utility.IsTokenExpired();
+                    if (isExpired)
                     {
                         Utility.RemoveAllLocalRecord();
                         Application.Current.MainPage = new NavigationPage(new LoginPage());

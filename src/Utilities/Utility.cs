@@ -12,7 +12,7 @@ namespace RallaTec.Utilities
         /// True when the stored access token (a JWT) has expired; false when it is live or none is
         /// stored.
         /// </summary>
-        public static Task<bool> IsTokenAlive()
+        public static Task<bool> IsTokenExpired()
         {
             var token = LocalStorage.GeneralAuthorizationToken;
             if (string.IsNullOrEmpty(token))

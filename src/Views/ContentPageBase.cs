@@ -35,7 +35,7 @@ namespace RallaTec.Views
             base.OnAppearing();
             try
             {
-                if (await Utility.IsTokenAlive())
+                if (await Utility.IsTokenExpired())
                 {
                     await DisplayAlert("Login expired", "You need to login again", "Ok");
                     Utility.RemoveAllLocalRecord();

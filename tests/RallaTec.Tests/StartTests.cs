@@ -27,11 +27,11 @@ namespace RallaTec.Tests
         [Fact]
         public void TokenAliveAnswersTrueOnlyForExpiredToken()
         {
-            Assert.False(Utility.IsTokenAlive().Result);
+            Assert.False(Utility.IsTokenExpired().Result);
             LocalStorage.GeneralAuthorizationToken = Jwt(DateTimeOffset.UtcNow.AddMinutes(-1));
-            Assert.True(Utility.IsTokenAlive().Result);
+            Assert.True(Utility.IsTokenExpired().Result);
             LocalStorage.GeneralAuthorizationToken = Jwt(DateTimeOffset.UtcNow.AddHours(1));
-            Assert.False(Utility.IsTokenAlive().Result);
+            Assert.False(Utility.IsTokenExpired().Result);
         }
     }
 }
