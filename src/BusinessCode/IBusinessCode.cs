@@ -60,9 +60,9 @@ namespace RallaTec.BusinessCode
 
 
         /// <summary>
-        /// The implementation treats this second argument as the student id despite its name here.
+        /// studentId is sent in the query string; the request body carries no id.
         /// </summary>
-        Task<DeleteStudentResponseModel> DeleteStudentApi(DeleteClassesRequestModel request, string classId);
+        Task<DeleteStudentResponseModel> DeleteStudentApi(DeleteClassesRequestModel request, string studentId);
 
 
 
