@@ -17,7 +17,7 @@ namespace RallaTec.Helpers
         /// <summary>
         /// The class being edited or worked on.
         /// </summary>
-        public static ClassModel getAllClasses { get; set; }
+        public static ClassModel CurrentClass { get; set; }
         public static ObservableCollection<ClassModel> GetAllClassList { get; set; } = new ObservableCollection<ClassModel>();
     }
 }

@@ -173,9 +173,9 @@ namespace RallaTec.ViewModels.Assesments
             }
             else
             {
-                // New assessments default to the class held in Constants.getAllClasses, matched by
+                // New assessments default to the class held in Constants.CurrentClass, matched by
                 // name against the full class list.
-                var selected = Constants.GetAllClassList.Where(a => a.name == Constants.getAllClasses.name).FirstOrDefault();
+                var selected = Constants.GetAllClassList.Where(a => a.name == Constants.CurrentClass.name).FirstOrDefault();
                 if (selected != null)
                 {
                     SelectedClasses = selected;
@@ -313,8 +313,8 @@ namespace RallaTec.ViewModels.Assesments
                             className = ClassName,
                             assessmentFile = File,
                             assessmentFileName = FileName,
-                            createdBy = Constants.getAllClasses.teacherId,
-                            createdByTeacherId = Constants.getAllClasses.teacherId,
+                            createdBy = Constants.CurrentClass.teacherId,
+                            createdByTeacherId = Constants.CurrentClass.teacherId,
                             totalMarks = TotalMarks,
                             examType = AssessmentType.Pdf,
 

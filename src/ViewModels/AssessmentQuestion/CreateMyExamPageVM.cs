@@ -113,7 +113,7 @@ namespace RallaTec.ViewModels.AssessmentQuestion
             {
                 // Matches classes by name, not id, and takes the first match; a null shared list
                 // or current class is caught and only reported.
-                var getAssessmentClass = Helpers.Constants.GetAllClassList.Where(a => a.name == Helpers.Constants.getAllClasses.name).FirstOrDefault();
+                var getAssessmentClass = Helpers.Constants.GetAllClassList.Where(a => a.name == Helpers.Constants.CurrentClass.name).FirstOrDefault();
                 if (getAssessmentClass != null)
                 {
                     SelectedClasses = getAssessmentClass;

@@ -30,7 +30,7 @@ namespace RallaTec.ViewModels.Classes
             IsUpdate = isUpdate;
             if (IsUpdate)
             {
-                Constants.getAllClasses = ClassDetail;
+                Constants.CurrentClass = ClassDetail;
             }
 
             SaveCommand = new Command(async () => await Save());

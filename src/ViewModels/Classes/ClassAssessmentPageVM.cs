@@ -107,8 +107,8 @@ namespace RallaTec.ViewModels.Classes
                 // the same as the options passed in.
                 if (result == type1)
                 {
-                    // The PDF page starts on the class held in Constants.getAllClasses.
-                    Constants.getAllClasses = ClassDetail;
+                    // The PDF page starts on the class held in Constants.CurrentClass.
+                    Constants.CurrentClass = ClassDetail;
                     await Navigation.PushAsync(new AddNewAssessmentPage(null));
                 }
                 else if (result == type2)
