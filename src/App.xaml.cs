@@ -76,7 +76,7 @@ namespace RallaTec
                 {
                     if (LocalStorage.GeneralUserRole == "T")
                     {
-                        Constants.Logger = "Teacher";
+                        Constants.LoggedInAs = "Teacher";
                         masterDetailPage.Master = new MenuPage();
                         masterDetailPage.Detail = new NavigationPage(new AllClassesPage())
                         {
@@ -86,7 +86,7 @@ namespace RallaTec
                     }
                     else if (LocalStorage.GeneralUserRole == "S")
                     {
-                        Constants.Logger = "Student";
+                        Constants.LoggedInAs = "Student";
                         masterDetailPage.Master = new MenuPage();
                         masterDetailPage.Detail = new NavigationPage(new StudentMainPage())
                         {

@@ -11,7 +11,7 @@ namespace RallaTec.Helpers
         /// <summary>
         /// "Teacher" or "Student": who signed in.
         /// </summary>
-        public static string Logger { get; set; }
+        public static string LoggedInAs { get; set; }
         public static string UserProfilePic { get; set; }
         public static string TextBoxPic { get; set; }
         /// <summary>

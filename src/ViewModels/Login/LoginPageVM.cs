@@ -206,7 +206,7 @@ namespace RallaTec.ViewModels.Login
                     if (LocalStorage.GeneralUserRole == "T")
                     {
                         LocalStorage.GeneralIsLogin = "True";
-                        Constants.Logger = "Teacher";
+                        Constants.LoggedInAs = "Teacher";
                         App.masterDetailPage.Master = new Views.Menu.MenuPage();
                         App.masterDetailPage.Detail = new NavigationPage(new Views.Classes.AllClassesPage());
                         Xamarin.Forms.Application.Current.MainPage = App.masterDetailPage;
@@ -221,7 +221,7 @@ namespace RallaTec.ViewModels.Login
                         }
 
                         LocalStorage.GeneralIsLogin = "True";
-                        Constants.Logger = "Student";
+                        Constants.LoggedInAs = "Student";
                         App.masterDetailPage.Master = new Views.Menu.MenuPage();
                         App.masterDetailPage.Detail = new NavigationPage(new Views.Students.StudentMainPage());
                         Xamarin.Forms.Application.Current.MainPage = App.masterDetailPage;

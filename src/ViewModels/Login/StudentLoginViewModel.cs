@@ -66,7 +66,7 @@ namespace RallaTec.ViewModels.Login
                 Helpers.LocalStorage.GeneralRealName = data.realName;
 
                 Helpers.LocalStorage.GeneralIsLogin = "True";
-                Helpers.Constants.Logger = "Student";
+                Helpers.Constants.LoggedInAs = "Student";
 
                 var page = new Views.Students.StudentMainPage();
                 var nav = new NavigationPage(page);

@@ -19,7 +19,7 @@ namespace RallaTec.Views.Menu
                 MenuVM = new MenuPageVM(Navigation, this);
                 BindingContext = MenuVM;
                 // Any value other than "Teacher" shows the student menu.
-                if (Constants.Logger == "Teacher")
+                if (Constants.LoggedInAs == "Teacher")
                 {
                     GrdStudentMenu.IsVisible = false;
                     GrdTeacherMenu.IsVisible = true;
