@@ -103,7 +103,7 @@ namespace RallaTec
                 // Fires every 50 seconds and returns true, so it runs for the app's lifetime. Each
                 // rounded minute value holds for about a minute, so at least one tick sees 15, 5
                 // and 1. Two ticks can land in the same minute, which shows that alert twice.
-                Device.StartTimer(TimeSpan.FromMilliseconds(50000), (Func<bool>)(() =>
+                Device.StartTimer(TimeSpan.FromMilliseconds(50000), () =>
                 {
                     #region Exam Alert
 
@@ -129,7 +129,7 @@ namespace RallaTec
                     }
                     #endregion
                     return true;
-                }));
+                });
                 // Only student roles send the token, and only if _businessCode was resolved. The
                 // result is not read.
                 MessagingCenter.Subscribe<string>(this, "UpdateDeviceToken", (sender) =>
@@ -142,15 +142,14 @@ namespace RallaTec
                             {
                                 if (_businessCode != null)
                                 {
-                                    var runtimePlatForm = Device.RuntimePlatform;
                                     UpdateStudentDeviceTokenRequestModel updateStudentDeviceTokenRequestModel = new UpdateStudentDeviceTokenRequestModel()
                                     {
                                         id = LocalStorage.GeneralUserId,
                                         studentDeviceId = CrossDeviceInfo.Current.Id,
-                                        studentDeviceType = runtimePlatForm,
+                                        studentDeviceType = Device.RuntimePlatform,
                                         studentDeviceToken = DeviceToken
                                     };
-                                    var UpdateStudentDeviceTokenApiResult = await _businessCode.UpdateStudentDeviceTokenApi(updateStudentDeviceTokenRequestModel);
+                                    await _businessCode.UpdateStudentDeviceTokenApi(updateStudentDeviceTokenRequestModel);
                                 }
                             }
                         }
