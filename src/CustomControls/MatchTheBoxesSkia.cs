@@ -260,11 +260,9 @@ namespace RallaTec.CustomControls
 
                             foreach (var connection in Connections)
                             {
-                                var lid = connection.Key;
-
                                 // These compare by Equals, as the dictionary does, so equal but
                                 // separate items match.
-                                if (Equals(lid, selectedLhs?.Key))
+                                if (Equals(connection.Key, selectedLhs?.Key))
                                 {
                                     removeKeys.Add(connection.Key);
                                     continue;

@@ -266,8 +266,8 @@ namespace RallaTec.CustomControls
                     // 2-unit black frame shows around it.
                     rect.Children.Add(
                         border,
-                        (Constraint)null,
-                        (Constraint)null,
+                        null,
+                        null,
                         Constraint.RelativeToParent((l) => { return l.Width; }),
                         Constraint.RelativeToParent((l) => { return l.Height; })
                         );
@@ -323,8 +323,8 @@ namespace RallaTec.CustomControls
 
                     rect.Children.Add(
                         border,
-                        (Constraint)null,
-                        (Constraint)null,
+                        null,
+                        null,
                         Constraint.RelativeToParent((l) => { return l.Width; }),
                         Constraint.RelativeToParent((l) => { return l.Height; })
                         );
