@@ -33,25 +33,25 @@ namespace RallaTec.BusinessCode
                 Crashes.TrackError(ex);
             }
         }
-        public void AddLogfile(LocalAssessmentModel logfile)
+        public void AddLocalAssessment(LocalAssessmentModel localAssessment)
         {
-            _sqlconnection.Insert(logfile);
+            _sqlconnection.Insert(localAssessment);
         }
 
-        public void UpdateLogFile(LocalAssessmentModel logfile)
+        public void UpdateLocalAssessment(LocalAssessmentModel localAssessment)
         {
-            _sqlconnection.Update(logfile);
+            _sqlconnection.Update(localAssessment);
         }
 
         /// <summary>
         /// Deletes by primary key; a missing id deletes nothing.
         /// </summary>
-        public void DeleteLogFile(int id)
+        public void DeleteLocalAssessment(int id)
         {
             _sqlconnection.Delete<LocalAssessmentModel>(id);
         }
 
-        public IEnumerable<LocalAssessmentModel> GetLogFiles()
+        public IEnumerable<LocalAssessmentModel> GetLocalAssessments()
         {
             // ToList materializes all rows immediately, so the result is not tied to the
             // connection.
@@ -59,7 +59,7 @@ namespace RallaTec.BusinessCode
                     select t).ToList();
         }
 
-        public LocalAssessmentModel GetLogFileById(int id)
+        public LocalAssessmentModel GetLocalAssessmentById(int id)
         {
             // Returns null when no row has this id.
             return _sqlconnection.Table<LocalAssessmentModel>().FirstOrDefault(t => t.Id == id);

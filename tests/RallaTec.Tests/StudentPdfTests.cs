@@ -47,8 +47,8 @@ namespace RallaTec.Tests
             Assert.Equal(StudentAssessmentStatus.New, Call(b => b.GetAllStudentAssessmentApi(student.id)).data.Single().assessmentStatus);
 
             var database = FormsPlatform.Invoke(() => new IxbebexDatabase());
-            database.AddLogfile(new LocalAssessmentModel { AssessmentId = 7, AssessmentStream = PdfBytes });
-            Assert.Equal(PdfBytes, database.GetLogFiles().Single(l => l.AssessmentId == 7).AssessmentStream);
+            database.AddLocalAssessment(new LocalAssessmentModel { AssessmentId = 7, AssessmentStream = PdfBytes });
+            Assert.Equal(PdfBytes, database.GetLocalAssessments().Single(l => l.AssessmentId == 7).AssessmentStream);
             Assert.Empty(FormsPlatform.Errors);
         }
     }
