@@ -22,7 +22,7 @@ namespace RallaTec.ViewModels.Assesments
         /// <summary>
         /// Stops a second submit while one is running; the page resets it each time it appears.
         /// </summary>
-        public int StudentAssessmentDetail = 0;
+        public int SubmitCount = 0;
         private string _TitleAssess;
         private string _TimeAway;
         private string _Score;
@@ -119,9 +119,9 @@ namespace RallaTec.ViewModels.Assesments
                 await UserDialogs.Instance.AlertAsync("Please enter a valid score.", "Alert", "Ok");
                 return;
             }
-            if (StudentAssessmentDetail == 0)
+            if (SubmitCount == 0)
             {
-                StudentAssessmentDetail += 1;
+                SubmitCount += 1;
                 await UpdateStudentAssessmentDetails();
             }
         }
@@ -148,14 +148,14 @@ namespace RallaTec.ViewModels.Assesments
                 }
                 else
                 {
-                    StudentAssessmentDetail = 0;
+                    SubmitCount = 0;
                     UserDialogs.Instance.Loading().Hide();
                     await UserDialogs.Instance.AlertAsync("No Network Connection found, Please try again!", "Alert", "Okay");
                 }
             }
             catch (Exception ex)
             {
-                StudentAssessmentDetail = 0;
+                SubmitCount = 0;
                 Crashes.TrackError(ex, new Dictionary<string, string> { { "Where", "perform updateStudentAssessment" } });
                 UserDialogs.Instance.Loading().Hide();
                 await UserDialogs.Instance.AlertAsync("Unable to update score", "Alert", "DISMISS");

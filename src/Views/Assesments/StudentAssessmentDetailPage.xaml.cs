@@ -23,7 +23,7 @@ namespace RallaTec.Views.Assesments
         {
             // Reset before reloading so each appearance starts the details fresh; OnAppearing runs
             // every time the page returns to view, not only on first show.
-            AssessmentVM.StudentAssessmentDetail = 0;
+            AssessmentVM.SubmitCount = 0;
             AssessmentVM.GetAssessmentDetail();
             base.OnAppearing();
         }
