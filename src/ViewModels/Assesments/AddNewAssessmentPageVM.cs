@@ -222,7 +222,6 @@ namespace RallaTec.ViewModels.Assesments
         {
             try
             {
-                var fileTypes = new string[] { ".pdf" };
                 FileData fileData = await CrossFilePicker.Current.PickFile();
                 // A null result means the picker was cancelled; the current attachment is kept.
                 if (fileData == null)
@@ -231,11 +230,9 @@ namespace RallaTec.ViewModels.Assesments
                 {
                     // The check is only on the name ending, case-insensitive, so "report.PDF"
                     // passes. A name ending in "pdf" without a dot also passes.
-                    var pdf = fileData.FileName.EndsWith("pdf", StringComparison.OrdinalIgnoreCase);
-                    if (pdf)
+                    if (fileData.FileName.EndsWith("pdf", StringComparison.OrdinalIgnoreCase))
                     {
                         FileName = fileData.FileName;
-                        var path = fileData.FilePath;
                         using var stream = fileData.GetStream();
                         // The whole file is held in memory as Base64 and sent in the model. A file
                         // of 3 bytes becomes 4 characters, so the payload grows by about a third.
@@ -305,7 +302,7 @@ namespace RallaTec.ViewModels.Assesments
                     {
                         // A new id is generated on the client for every add. examType is always
                         // Pdf for assessments created here.
-                        var userObj = new AssessmentModel()
+                        var assessment = new AssessmentModel()
                         {
                             id = Guid.NewGuid().ToString(),
                             name = AssesmentName,
@@ -319,7 +316,7 @@ namespace RallaTec.ViewModels.Assesments
                             examType = AssessmentType.Pdf,
 
                         };
-                        await _businessCode.AddAssessmentApi(userObj);
+                        await _businessCode.AddAssessmentApi(assessment);
                         // The page is popped only after the API call returns. If the call throws,
                         // the user stays on the page and an alert is shown.
                         await Navigation.PopAsync();
@@ -356,7 +353,7 @@ namespace RallaTec.ViewModels.Assesments
                     {
                         // Class id and name come from the current selection, and the signed-in
                         // teacher is recorded as the updater.
-                        var userObj = new AssessmentModel()
+                        var assessment = new AssessmentModel()
                         {
                             id = AssessmentDetail.id,
                             name = AssesmentName,
@@ -372,7 +369,7 @@ namespace RallaTec.ViewModels.Assesments
                             updatedDate = DateTime.Now,
                             examType = AssessmentDetail.examType,
                         };
-                        await _businessCode.UpdateAssessmentApi(userObj);
+                        await _businessCode.UpdateAssessmentApi(assessment);
                         await Navigation.PopAsync();
                     }
                 }
