@@ -147,21 +147,21 @@ namespace RallaTec.ViewModels.AssessmentQuestion
         {
             try
             {
-                const String type1 = "Multiple choices";
-                const String type2 = "Match the boxes";
-                const String type3 = "Text boxes";
+                const String multipleChoices = "Multiple choices";
+                const String matchTheBoxes = "Match the boxes";
+                const String textBoxes = "Text boxes";
 
-                var action = await UserDialog.ActionSheetAsync("Please select the type of question you would like to create", "Cancel", null, buttons: new String[] { type1, type2, type3 });
+                var action = await UserDialog.ActionSheetAsync("Please select the type of question you would like to create", "Cancel", null, buttons: new String[] { multipleChoices, matchTheBoxes, textBoxes });
 
-                if (action == type1)
+                if (action == multipleChoices)
                 {
                     await Navigation.PushAsync(new MultipleChoiceQuestion(AssessmentDetail, null));
                 }
-                else if (action == type2)
+                else if (action == matchTheBoxes)
                 {
                     await Navigation.PushAsync(new MatchBoxQuestionPage(AssessmentDetail, null));
                 }
-                else if (action == type3)
+                else if (action == textBoxes)
                 {
                     await Navigation.PushAsync(new TextBoxQuestionPage(AssessmentDetail, null));
                 }
