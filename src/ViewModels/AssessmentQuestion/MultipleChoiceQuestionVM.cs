@@ -67,8 +67,8 @@ namespace RallaTec.ViewModels.AssessmentQuestion
                 HasPhoto = true;
                 // The stored value is a path relative to the service base URI, so the two are
                 // joined as plain strings before building the Uri.
-                var baseuri = RallaTec.Services.WebServiceDetails.BaseUri + ExamQuestion.backgroundImageUrl;
-                this.Photo = ImageSource.FromUri(new Uri(baseuri));
+                var imageUrl = RallaTec.Services.WebServiceDetails.BaseUri + ExamQuestion.backgroundImageUrl;
+                this.Photo = ImageSource.FromUri(new Uri(imageUrl));
             }
         }
 
@@ -317,7 +317,7 @@ namespace RallaTec.ViewModels.AssessmentQuestion
                 Crashes.TrackError(ex);
             }
         }
-        public async Task AddAssessmentQuestionDetails(string multiplechoice)
+        public async Task AddAssessmentQuestionDetails(string choicesJson)
         {
             try
             {
@@ -337,7 +337,7 @@ namespace RallaTec.ViewModels.AssessmentQuestion
                             assessmentID = AssessmentDetail.id,
                             question = this.MultipleChoiceQuestion,
                             questionType = QuestionType.MultipleChoices,
-                            answerJson = multiplechoice,
+                            answerJson = choicesJson,
                             studentAnswerJson = "",
                             createdBy = Guid.NewGuid().ToString(),
                             backgroundImage = ExamQuestion.backgroundImage,
@@ -364,7 +364,7 @@ namespace RallaTec.ViewModels.AssessmentQuestion
                 UserDialog.HideLoading();
             }
         }
-        public async Task UpdateAssessmentQuestionDetails(string multiplechoice)
+        public async Task UpdateAssessmentQuestionDetails(string choicesJson)
         {
             try
             {
@@ -383,7 +383,7 @@ namespace RallaTec.ViewModels.AssessmentQuestion
                         assessmentID = ExamQuestion.assessmentID,
                         question = this.MultipleChoiceQuestion,
                         questionType = QuestionType.MultipleChoices,
-                        answerJson = multiplechoice,
+                        answerJson = choicesJson,
                         studentAnswerJson = "",
                         createdBy = Guid.NewGuid().ToString(),
                         backgroundImage = ExamQuestion.backgroundImage,
@@ -498,10 +498,10 @@ namespace RallaTec.ViewModels.AssessmentQuestion
                 return;
             }
 
-            string photourl = file.Path;
-            FileInfo fi = new FileInfo(photourl);
+            string photoPath = file.Path;
+            FileInfo fi = new FileInfo(photoPath);
             ExamQuestion.backgroundImageType = fi.Extension;
-            this.Photo = ImageSource.FromFile(photourl);
+            this.Photo = ImageSource.FromFile(photoPath);
             // The whole image is read into memory before it is encoded. The 1200 px size limit in
             // the callers keeps the file from growing too large.
             using (var memory = new MemoryStream())
