@@ -182,10 +182,10 @@ namespace RallaTec.ViewModels.StudentAssessmentQuestion
                     if (file == null)
                         return;
 
-                    string stroags = file.Path;
+                    string filePath = file.Path;
 
-                    FileInfo imgFile = new FileInfo(stroags);
-                    Constants.TextBoxPic = stroags;
+                    FileInfo imgFile = new FileInfo(filePath);
+                    Constants.TextBoxPic = filePath;
                     using (var ms = new MemoryStream())
                     using (var stream = file.GetStream())
                     {
