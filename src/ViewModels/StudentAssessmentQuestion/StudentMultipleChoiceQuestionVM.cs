@@ -119,11 +119,11 @@ namespace RallaTec.ViewModels.StudentAssessmentQuestion
             if (string.IsNullOrWhiteSpace(json))
                 return;
 
-            var questions = JsonConvert.DeserializeObject<IList<MultipleChoiceModel>>(json);
+            var options = JsonConvert.DeserializeObject<IList<MultipleChoiceModel>>(json);
 
             if (showSelection)
             {
-                foreach (var item in questions)
+                foreach (var item in options)
                 {
                     // Selected options are shown in green with white text; the rest are white with
                     // black text.
@@ -143,10 +143,10 @@ namespace RallaTec.ViewModels.StudentAssessmentQuestion
             {
                 // Options from the key start unchosen, so its correct flag is not taken as the
                 // student's choice.
-                foreach (var item in questions)
+                foreach (var item in options)
                     item.value = false;
             }
-            MultipleChoiceQuestionList = new ObservableCollection<MultipleChoiceModel>(questions);
+            MultipleChoiceQuestionList = new ObservableCollection<MultipleChoiceModel>(options);
         }
         /// <summary>
         /// Scoring compares key and displayed options by position, so both lists must keep the same
