@@ -60,8 +60,7 @@ namespace RallaTec.ViewModels.StudentAssessmentQuestion
         {
             try
             {
-                var isSuccess = await Save();
-                if (!isSuccess) return;
+                if (!await Save()) return;
 
                 if(QuestionIndex + 1 >= Questions.Count)
                 {
