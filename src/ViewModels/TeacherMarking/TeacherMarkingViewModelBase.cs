@@ -71,9 +71,7 @@ namespace RallaTec.ViewModels.TeacherMarking
             {
                 // The current answer must be saved before moving on; a failed or offline save
                 // keeps the teacher on this question.
-                var saveStatus = await Save();
-
-                if (!saveStatus)
+                if (!await Save())
                     return;
                
                 // Past the last answer the summary page is shown instead of another question, e.g.
