@@ -94,9 +94,9 @@ namespace RallaTec.ViewModels
             {
                 // The menu opens only when the root page is a MasterDetailPage; any other root
                 // makes this a no-op.
-                var application = Application.Current.MainPage as MasterDetailPage;
-                if (application != null)
-                    application.IsPresented = true;
+                var masterDetailPage = Application.Current.MainPage as MasterDetailPage;
+                if (masterDetailPage != null)
+                    masterDetailPage.IsPresented = true;
             }
             catch (Exception ex)
             {
