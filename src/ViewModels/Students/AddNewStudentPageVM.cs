@@ -184,7 +184,7 @@ namespace RallaTec.ViewModels.Students
                 // command ran.
                 if (StudentDetail != null)
                 {
-                    await UpdateClassesDetails();
+                    await UpdateStudentDetails();
                 }
                 else
                 {
@@ -223,7 +223,7 @@ namespace RallaTec.ViewModels.Students
             return true;
         }
 
-        public async System.Threading.Tasks.Task UpdateClassesDetails()
+        public async System.Threading.Tasks.Task UpdateStudentDetails()
         {
             try
             {
@@ -385,14 +385,14 @@ namespace RallaTec.ViewModels.Students
                     await UserDialogs.Instance.AlertAsync("No Network Connection found, Please try again!", "Alert", "Okay");
                 }
             }
-            catch (Exception add)
+            catch (Exception ex)
             {
                 // The Where property tells add failures apart from update failures in App Center.
                 var crashProperties = new Dictionary<string, string>
                         {
                             { "Where", "perform addStudent" },
                         };
-                Crashes.TrackError(add, crashProperties);
+                Crashes.TrackError(ex, crashProperties);
                 UserDialogs.Instance.HideLoading();
                 await UserDialogs.Instance.AlertAsync("Not able to add new student", "Alert", "DISMISS");
             }
