@@ -287,8 +287,7 @@ namespace RallaTec.ViewModels.Students
                 {
                     if (_businessCode != null)
                     {
-                        DeleteClassesRequestModel deleteClassesRequestModel = new DeleteClassesRequestModel();
-                        var result = await this._businessCode.DeleteStudentApi(deleteClassesRequestModel, StudentDetail.id);
+                        await this._businessCode.DeleteStudentApi(new DeleteClassesRequestModel(), StudentDetail.id);
                         await this.Navigation.PopAsync();
                         UserDialog.HideLoading();
                     }
