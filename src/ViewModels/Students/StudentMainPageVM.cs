@@ -117,7 +117,6 @@ namespace RallaTec.ViewModels.Students
                             foreach (var item in filteredQuestions)
                             {
                                 questionCount++;
-                                item.question = item.question;
                                 item.questionNumber = "Q" + questionCount + ". ";
                                 item.questionWithNumber = item.questionNumber + " " + item.question;
                             }
