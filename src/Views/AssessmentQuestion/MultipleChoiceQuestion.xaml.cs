@@ -54,13 +54,13 @@ namespace RallaTec.Views.AssessmentQuestion
             {
                 // A null sender or binding context throws here and is only reported to App Center,
                 // so the tap does nothing.
-                MultipleChoiceModel objMC = (sender as Image).BindingContext as MultipleChoiceModel;
+                MultipleChoiceModel tappedChoice = (sender as Image).BindingContext as MultipleChoiceModel;
 
                 // Iterates over a ToList copy because the loop removes from the collection it
                 // reads.
                 foreach (MultipleChoiceModel singlemc in MultipleChoiceQuestionVM.TempMultipleChoiceQuestionList.ToList())
                 {
-                    if (singlemc.Id == objMC.Id)
+                    if (singlemc.Id == tappedChoice.Id)
                     {
                         MultipleChoiceQuestionVM.TempMultipleChoiceQuestionList.Remove(singlemc);
                         // A new collection is assigned rather than removing from the bound one, so
@@ -92,15 +92,15 @@ namespace RallaTec.Views.AssessmentQuestion
         {
             try
             {
-                MultipleChoiceModel optionType = (sender as Grid).BindingContext as MultipleChoiceModel;
+                MultipleChoiceModel tappedChoice = (sender as Grid).BindingContext as MultipleChoiceModel;
 
                 foreach (MultipleChoiceModel item in MultipleChoiceQuestionVM.MultipleChoiceQuestionList)
                 {
-                    if (item.Id == optionType.Id)
+                    if (item.Id == tappedChoice.Id)
                     {
                         // The tapped model is itself in the list, so its flags are read here
                         // before this branch changes them.
-                        if (optionType.IsSwitchOn)
+                        if (tappedChoice.IsSwitchOn)
                         {
                             // IsSwitchOn and IsSwitchOff pick which of the two toggle images
                             // shows, so they must always be set as opposites; value holds the

@@ -34,10 +34,10 @@ namespace RallaTec.Views.Login
                 // are only reported, leaving this page shown.
                 Application.Current.MainPage = new StudentLogin();
             }
-            catch (System.Exception ex2)
+            catch (System.Exception ex)
             {
                 // Handle the exception if one occurs
-                Crashes.TrackError(ex2);
+                Crashes.TrackError(ex);
             }
         }
 

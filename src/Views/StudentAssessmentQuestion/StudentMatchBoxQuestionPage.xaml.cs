@@ -33,12 +33,12 @@ namespace RallaTec.Views.StudentAssessmentQuestion
         private MatchBoxModel GetConnections()
         {
             var model = new MatchBoxModel();
-            foreach (var cnt in matchTheBoxesView.Connections)
+            foreach (var connection in matchTheBoxesView.Connections)
             {
                 var box = new MatchBox()
                 {
-                    PartA = cnt.Key as MatchBoxPart,
-                    PartB = cnt.Value as MatchBoxPart,
+                    PartA = connection.Key as MatchBoxPart,
+                    PartB = connection.Value as MatchBoxPart,
                 };
 
                 model.Answers.Add(box);

@@ -30,16 +30,16 @@ namespace RallaTec.Views.StudentAssessmentQuestion
             textBoxes = new List<Tuple<Entry, SfShape>>();
             foreach (SfShape sTextField in _vm.TextBoxes)
             {
-                Entry text = new Entry
+                Entry entry = new Entry
                 {
                     Placeholder = "type answer here",
                 };
-                text.BindingContext = sTextField;
+                entry.BindingContext = sTextField;
                 // Two-way binding writes typed text straight into the shape, so answers are held
                 // by the view model's shapes, not by the entries.
-                text.SetBinding(Entry.TextProperty, "Text", BindingMode.TwoWay);
-                absLayout.Children.Add(text);
-                textBoxes.Add(Tuple.Create(text, sTextField));
+                entry.SetBinding(Entry.TextProperty, "Text", BindingMode.TwoWay);
+                absLayout.Children.Add(entry);
+                textBoxes.Add(Tuple.Create(entry, sTextField));
             }
         }
 

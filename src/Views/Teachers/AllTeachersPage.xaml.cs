@@ -41,16 +41,16 @@ namespace RallaTec.Views.Teachers
 
         private void Class_Tapped(object sender, EventArgs e)
 		{
-			var taperData = (sender as Grid).BindingContext as RallaTec.Models.Teacher.TeacherModel;
+			var teacherDetail = (sender as Grid).BindingContext as RallaTec.Models.Teacher.TeacherModel;
 
-			if (taperData != null)
+			if (teacherDetail != null)
 			{
 				// Only the first tap while the page is shown pushes a detail page; later taps are
 				// ignored until OnAppearing resets the counter.
 				if (TeacherVM.AllTeacherPageCount == 0)
 				{
 					TeacherVM.AllTeacherPageCount++;
-					Navigation.PushAsync(new TeacherDetailPage(taperData));
+					Navigation.PushAsync(new TeacherDetailPage(teacherDetail));
 				}
 			}
 
