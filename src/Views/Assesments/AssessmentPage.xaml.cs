@@ -56,7 +56,6 @@ namespace RallaTec.Views.Assesments
                 // A cast with "as" gives null when SaveStream is not a MemoryStream, and that null
                 // goes straight to Save.
                 var path = DependencyService.Get<ISave>().Save(args.SaveStream as System.IO.MemoryStream);
-                var message = $"The PDF has been saved to {path}";
                 LocalStorage.GeneralPDFPath = path;
 
                 // The bytes are read back through ISave after the save, not from SaveStream, so

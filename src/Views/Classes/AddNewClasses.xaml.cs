@@ -66,7 +66,6 @@ namespace RallaTec.Views.Classes
         /// </summary>
         private void DtPckStartDate_Unfocused(object sender, FocusEventArgs e)
         {
-            var date = DtPckStartDate.Date;
             LblStartDate.TextColor = Colors.AppBlackColor;
         }
         #endregion
