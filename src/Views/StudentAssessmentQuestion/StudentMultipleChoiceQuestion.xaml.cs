@@ -33,14 +33,14 @@ namespace RallaTec.Views.StudentAssessmentQuestion
                 // when texts are unique.
                 if (string.Compare(choice.text, tappedChoice.text) == 0)
                 {
-                    choice.BackgroundColor = "#4CD964";
-                    choice.TextColor = "#FFFFFF";
+                    choice.BackgroundColor = StudentMultipleChoiceQuestionVM.LightGreen;
+                    choice.TextColor = StudentMultipleChoiceQuestionVM.White;
                     choice.value = true;
                 }
                 else
                 {
-                    choice.BackgroundColor = "#FFFFFF";
-                    choice.TextColor = "#000000";
+                    choice.BackgroundColor = StudentMultipleChoiceQuestionVM.White;
+                    choice.TextColor = StudentMultipleChoiceQuestionVM.Black;
                     choice.value = false;
                 }
             }
