@@ -114,7 +114,7 @@ namespace RallaTec.Views.Classes
             var backImage = new Image
             {
                 Margin = 10,
-                Source = new FontImageSource { Glyph = "\uF104", Color = Color.White, FontFamily = "FontAwesomeSolid" }
+                Source = new FontImageSource { Glyph = AllIcons.BackAwesomeIcon, Color = Color.White, FontFamily = "FontAwesomeSolid" }
             };
             // The back icon has no column set, so it sits in column 0, the left 50-unit slot.
             backImage.GestureRecognizers.Add(CreateTap("BackCommand"));

@@ -142,7 +142,7 @@ namespace RallaTec.Views.Students
                 Margin = new Thickness(10),
                 Source = new FontImageSource
                 {
-                    Glyph = "\uF104",
+                    Glyph = AllIcons.BackAwesomeIcon,
                     Color = Color.White,
                     FontFamily = "FontAwesomeSolid"
                 }

@@ -127,7 +127,7 @@ namespace RallaTec.Views.Teachers
             back.GestureRecognizers.Add(backTap);
             back.Source = new FontImageSource
             {
-                Glyph = "\uF104",
+                Glyph = AllIcons.BackAwesomeIcon,
                 Color = Color.White,
                 FontFamily = "FontAwesomeSolid"
             };
