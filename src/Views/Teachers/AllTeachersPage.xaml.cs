@@ -39,7 +39,7 @@ namespace RallaTec.Views.Teachers
 			await TeacherVM.GetAllTeachersDetail();
 		}
 
-        private void Class_Tapped(object sender, EventArgs e)
+        private void Teacher_Tapped(object sender, EventArgs e)
 		{
 			var teacherDetail = (sender as Grid).BindingContext as RallaTec.Models.Teacher.TeacherModel;
 
