@@ -11,10 +11,10 @@ namespace RallaTec.Views.Students
     {
         AddNewStudentPageVM AddNewStudentVM;
         private Grid MyContent;
-        private Label LblStartDate;
-        private Label LblEndDate;
+        private Label LblDOB;
+        private Label LblJoinDate;
         private DatePicker DtPckDOB;
-        private DatePicker DtPckjoin;
+        private DatePicker DtPckJoin;
         public AddNewStudentPage(Models.Student.GetStudentByClassId studentDetail, Models.Class.ClassModel classDetail)
         {
             InitializeComponent();
@@ -39,12 +39,12 @@ namespace RallaTec.Views.Students
             // ToShortDateString follows the device's current culture, so the stored DOB text
             // format differs between locales.
             AddNewStudentVM.DOB = DtPckDOB.Date.ToShortDateString();
-            LblStartDate.TextColor = Common.Colors.AppBlackColor;
+            LblDOB.TextColor = Common.Colors.AppBlackColor;
         }
         private void DtPckJoin_DateSelected(object sender, DateChangedEventArgs e)
         {
-            AddNewStudentVM.JoinDate = DtPckjoin.Date.ToShortDateString();
-            LblEndDate.TextColor = Common.Colors.AppBlackColor;
+            AddNewStudentVM.JoinDate = DtPckJoin.Date.ToShortDateString();
+            LblJoinDate.TextColor = Common.Colors.AppBlackColor;
         }
         /// <summary>
         /// Each picker opens on the date already stored, if it reads as one, so confirming or
@@ -57,11 +57,11 @@ namespace RallaTec.Views.Students
             DtPckDOB.Focus();
         }
 
-        private void EndDate_Tapped(object sender, EventArgs e)
+        private void JoinDate_Tapped(object sender, EventArgs e)
         {
             if (DateTime.TryParse(AddNewStudentVM.JoinDate, out DateTime joined))
-                DtPckjoin.Date = joined;
-            DtPckjoin.Focus();
+                DtPckJoin.Date = joined;
+            DtPckJoin.Focus();
         }
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace RallaTec.Views.Students
         private void DtPckDOB_Unfocused(object sender, FocusEventArgs e)
         {            
             AddNewStudentVM.DOB = DtPckDOB.Date.ToShortDateString();
-            LblStartDate.TextColor = Common.Colors.AppBlackColor;
+            LblDOB.TextColor = Common.Colors.AppBlackColor;
         }
 
         /// <summary>
@@ -199,8 +199,8 @@ namespace RallaTec.Views.Students
             form.Children.Add(CreateSeparator(1));
 
             form.Children.Add(CreateCaption("Date Of Birth", 2));
-            LblStartDate = CreateDateLabel("DOB", 2, new Thickness(0, 15, 0, 15), DOB_Tapped);
-            form.Children.Add(LblStartDate);
+            LblDOB = CreateDateLabel("DOB", 2, new Thickness(0, 15, 0, 15), DOB_Tapped);
+            form.Children.Add(LblDOB);
             form.Children.Add(CreateDateIcon("formdateofbirthicon.png", 2, DOB_Tapped));
             DtPckDOB = new DatePicker { IsVisible = false };
             DtPckDOB.DateSelected += DtPckDOB_DateSelected;
@@ -223,12 +223,12 @@ namespace RallaTec.Views.Students
             form.Children.Add(CreateSeparator(9));
 
             form.Children.Add(CreateCaption("Date joined", 10));
-            LblEndDate = CreateDateLabel("JoinDate", 10, new Thickness(0), EndDate_Tapped);
-            form.Children.Add(LblEndDate);
-            form.Children.Add(CreateDateIcon("formdatejoinedicon.png", 10, EndDate_Tapped));
-            DtPckjoin = new DatePicker { IsVisible = false };
-            DtPckjoin.DateSelected += DtPckJoin_DateSelected;
-            form.Children.Add(DtPckjoin);
+            LblJoinDate = CreateDateLabel("JoinDate", 10, new Thickness(0), JoinDate_Tapped);
+            form.Children.Add(LblJoinDate);
+            form.Children.Add(CreateDateIcon("formdatejoinedicon.png", 10, JoinDate_Tapped));
+            DtPckJoin = new DatePicker { IsVisible = false };
+            DtPckJoin.DateSelected += DtPckJoin_DateSelected;
+            form.Children.Add(DtPckJoin);
             form.Children.Add(CreateSeparator(11));
 
             form.Children.Add(CreateCaption("Note", 12));

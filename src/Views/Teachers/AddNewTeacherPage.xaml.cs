@@ -16,8 +16,8 @@ namespace RallaTec.Views.Teachers
         private Grid MyContent;
         private Label LblClass;
         private CustomPicker PckClass;
-        private Label LblEndDate;
-        private DatePicker DtPckjoin;
+        private Label LblJoinDate;
+        private DatePicker DtPckJoin;
         public AddNewTeacherPage(TeacherModel teacherDetail, bool isUpdate)
         {
             InitializeComponent();
@@ -33,15 +33,15 @@ namespace RallaTec.Views.Teachers
         {
             // The label starts in a lighter color; darkening it once a date is picked signals that
             // a value is set. The picked date is written into the label, as the model does not notify.
-            LblEndDate.Text = DtPckjoin.Date.ToString("MM/dd/yyyy");
-            LblEndDate.TextColor = Colors.AppBlackColor;
+            LblJoinDate.Text = DtPckJoin.Date.ToString("MM/dd/yyyy");
+            LblJoinDate.TextColor = Colors.AppBlackColor;
         }
 
-        void EndDate_Tapped(object sender, EventArgs e)
+        void JoinDate_Tapped(object sender, EventArgs e)
         {
             // Focusing the hidden date picker opens its dialog, so tapping the label acts as
             // opening the picker.
-            DtPckjoin.Focus();
+            DtPckJoin.Focus();
         }
 
         private void PckClass_SelectedIndexChanged(object sender,EventArgs e)
@@ -245,10 +245,10 @@ namespace RallaTec.Views.Teachers
             };
             Grid.SetRow(joinDisplay, 0);
             var joinTap = new TapGestureRecognizer();
-            joinTap.Tapped += EndDate_Tapped;
+            joinTap.Tapped += JoinDate_Tapped;
             joinDisplay.GestureRecognizers.Add(joinTap);
 
-            LblEndDate = new Label
+            LblJoinDate = new Label
             {
                 Margin = new Thickness(0, 15, 0, 15),
                 FontSize = 16,
@@ -256,19 +256,19 @@ namespace RallaTec.Views.Teachers
                 TextColor = ResourceColor("AppNormalGrayColor"),
                 VerticalOptions = LayoutOptions.CenterAndExpand
             };
-            Grid.SetColumn(LblEndDate, 0);
-            LblEndDate.SetBinding(Label.TextProperty, "Teacher.joinDate");
-            joinDisplay.Children.Add(LblEndDate);
+            Grid.SetColumn(LblJoinDate, 0);
+            LblJoinDate.SetBinding(Label.TextProperty, "Teacher.joinDate");
+            joinDisplay.Children.Add(LblJoinDate);
 
             var joinIcon = new Image { Aspect = Aspect.AspectFit, Source = "formdatejoinedicon.png" };
             Grid.SetColumn(joinIcon, 1);
             joinDisplay.Children.Add(joinIcon);
 
-            DtPckjoin = new DatePicker();
-            DtPckjoin.SetBinding(DatePicker.DateProperty, "Teacher.joinDate");
-            DtPckjoin.DateSelected += DtPckJoin_DateSelected;
-            DtPckjoin.IsVisible = false;
-            joinDisplay.Children.Add(DtPckjoin);
+            DtPckJoin = new DatePicker();
+            DtPckJoin.SetBinding(DatePicker.DateProperty, "Teacher.joinDate");
+            DtPckJoin.DateSelected += DtPckJoin_DateSelected;
+            DtPckJoin.IsVisible = false;
+            joinDisplay.Children.Add(DtPckJoin);
 
             joinField.Children.Add(joinDisplay);
             joinField.Children.Add(CreateUnderline());
