@@ -25,7 +25,7 @@ namespace RallaTec.Tests
         }
 
         [Fact]
-        public void TokenAliveAnswersTrueOnlyForExpiredToken()
+        public void TokenExpiredAnswersTrueOnlyForExpiredToken()
         {
             Assert.False(Utility.IsTokenExpired().Result);
             LocalStorage.GeneralAuthorizationToken = Jwt(DateTimeOffset.UtcNow.AddMinutes(-1));
